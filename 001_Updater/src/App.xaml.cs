@@ -1,0 +1,21 @@
+using System.Windows;
+
+namespace Updater
+{
+    ///
+    /// App.xaml の相互作用ロジック
+    ///
+    public partial class App : Application
+    {
+        void Application_Startup(object sender, StartupEventArgs e)
+        {
+            if (e.Args.Length != 3)
+            {
+                Shutdown(); // アプリ終了
+                return;
+            }
+            var mainWindow = new MainWindow(e.Args); // 引数(string[]型)を渡してメインウインドウ生成
+            mainWindow.Show(); // メインウインドウ表示
+        }
+    }
+}
