@@ -1,3 +1,4 @@
+using System.Text;
 using System.Windows;
 
 namespace Updater
@@ -14,6 +15,7 @@ namespace Updater
                 Shutdown(); // アプリ終了
                 return;
             }
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); // 51932(EUC-JP)を使えるようにする
             var mainWindow = new MainWindow(e.Args); // 引数(string[]型)を渡してメインウインドウ生成
             mainWindow.Show(); // メインウインドウ表示
         }
