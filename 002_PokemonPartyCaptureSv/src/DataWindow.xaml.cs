@@ -255,11 +255,13 @@ namespace PokemonPartyCaptureSv
 
             SetMoves(false);
 
-            ScrollBarA.Value = this.Pokemon.Condition.RankA;
-            ScrollBarB.Value = this.Pokemon.Condition.RankB;
-            ScrollBarC.Value = this.Pokemon.Condition.RankC;
-            ScrollBarD.Value = this.Pokemon.Condition.RankD;
-            ScrollBarS.Value = this.Pokemon.Condition.RankS;
+            // Each bar change writes all five bars into Pokemon (SetRanks): read the ranks first.
+            Condition ranks = new Condition(this.Pokemon.Condition);
+            ScrollBarA.Value = ranks.RankA;
+            ScrollBarB.Value = ranks.RankB;
+            ScrollBarC.Value = ranks.RankC;
+            ScrollBarD.Value = ranks.RankD;
+            ScrollBarS.Value = ranks.RankS;
             TextBlockCalculatedS.DataContext = GetStatsCalcRankS(ComboBoxStats.Text, this.Pokemon.Condition.RankS);
 
             ((FullAutoModeWindow)Owner).SetEnemyAndMyPokemonMovesDamage();
@@ -769,6 +771,8 @@ namespace PokemonPartyCaptureSv
 
             ListViewWazas.ItemsSource = null;
             ListViewDamages.ItemsSource = null;
+            ComboBoxAbilities.ItemsSource = null;
+            ComboBoxItem.ItemsSource = null;
             ScrollBarA.Value = 0;
             ScrollBarB.Value = 0;
             ScrollBarC.Value = 0;
@@ -903,6 +907,7 @@ namespace PokemonPartyCaptureSv
                 _abilitiesIndexs[ComboBoxPokemons.SelectedIndex] = ComboBoxAbilities.SelectedIndex;
 
                 this.Pokemon.Ability = (Ability)ComboBoxAbilities.SelectedItem;
+                TextBlockAbilityFlavorText.Text = this.Pokemon.Ability.Text;
                 ((FullAutoModeWindow)Owner).SetEnemyAndMyPokemonMovesDamage();
             }
         }

@@ -96,6 +96,12 @@ namespace PokemonPartyCaptureSv
             _canNotDoList.Add("Z技まもる未実装");
             _canNotDoList.Add("ダイマックス技まもる未実装");
             _canNotDoList.Add("");
+            _canDoList.Add("相手と自分のパーティの画像認識");
+            _canDoList.Add("メッセージ読み取り(繰り出し、技、交代、ひんし、持ち物、能力ランク)");
+            _canDoList.Add("特性読み取り");
+            _canDoList.Add("相手HPゲージ読み取り");
+            _canDoList.Add("勝敗判定と勝ち負けの数え上げ");
+            _canDoList.Add("ダメージ計算");
 
             // The order matters. LoadPokesRateJson indexes the ability, item, move and form tables
             // and fills entries created by LoadStatsCsv, and it throws KeyNotFoundException for
@@ -552,8 +558,8 @@ namespace PokemonPartyCaptureSv
                 {
                     var dictIdName = (int)data.SelectToken("pokeDexNum").Value<int>();
                     // Example: pokeDexNum 25 and formID 1 give the form key "025_001" and the id
-                    // "0025". When the form name is not regional or a gender, Substring(5) takes
-                    // "01", so the key becomes "0025-01".
+                    // "0025". When the form name is not regional or a gender, the form number 1
+                    // gives "-01", so the key becomes "0025-01".
                     string idName = String.Format("{0:000}", dictIdName);
                     var pokeId = (int)data.SelectToken("formID").Value<int>();
                     string pokeIdForm = idName + "_" + String.Format("{0:000}", pokeId);
@@ -598,7 +604,7 @@ namespace PokemonPartyCaptureSv
                         //alやbaですらない"-"で表示されるフォルムがあるので対応
                         if (mega == "" && !pokeIdForm.EndsWith("0"))
                         {
-                            form = String.Format("-{0:00}", pokeIdForm.Substring(5));
+                            form = String.Format("-{0:00}", pokeId);
                         }
                         // A gender form name overrides any form number back to "-00".
                         if (formName == "オス")
@@ -874,6 +880,8 @@ namespace PokemonPartyCaptureSv
         public double[] GetDamage(bool isEnemy, Move move)
         {
 
+            // A copy: the type and category changes below must not reach the shared move.
+            move = new Move(move);
             double[] damages = new double[4];
             List<double> attackerStats = new List<double>();
             List<double> defenderStats = new List<double>();
@@ -1079,7 +1087,7 @@ namespace PokemonPartyCaptureSv
             }
 
             //アクロバット
-            if (move.Name == "アクロバット" && attacker.Item == "")
+            if (move.Name == "アクロバット" && attacker.Item == "アイテムなし")
             {
                 power *= 2;
             }
@@ -1355,7 +1363,7 @@ namespace PokemonPartyCaptureSv
                 }
             }
 
-            if (attacker.Item == "ノーマルジュエル")
+            if (attacker.Item == "ノーマルジュエル" && move.Type == "ノーマル")
             {
                 bdModifier = bdModifier * 5325 / 4096;
             }
@@ -1569,11 +1577,7 @@ namespace PokemonPartyCaptureSv
             {
                 attackModifier = Round(attackModifier * 5461d / 4096d);
             }
-            if (attacker.Ability.Name == "フラワーギフト" && attacker.Condition.Weather == "にほんばれ" && move.Type == "物理")
-            {
-                attackModifier = Round(attackModifier * 6144d / 4096d);
-            }
-            if (attacker.Ability.Name == "フラワーギフト" && attacker.Condition.Weather == "にほんばれ" && move.Type == "物理")
+            if (attacker.Ability.Name == "フラワーギフト" && attacker.Condition.Weather == "にほんばれ" && move.Category == "物理")
             {
                 attackModifier = Round(attackModifier * 6144d / 4096d);
             }
@@ -1708,7 +1712,7 @@ namespace PokemonPartyCaptureSv
             // Example: 150 becomes 225 at +1 and 100 at -1.
             double attack2dot6 = (int)(offtion * attackRankRatio);
 
-            if (attacker.Ability.Name == "はりきり")
+            if (attacker.Ability.Name == "はりきり" && move.Category == "物理")
             {
                 attack2dot6 = (int)(attack2dot6 * 3072d / 2048d);
             }
@@ -1836,10 +1840,6 @@ namespace PokemonPartyCaptureSv
                 burnModifier = Round(burnModifier * 5120d / 4096d);
             }
 
-            if (move.Name == "アクセルブレイク" && typeCompatibilityRate > 1.0)
-            {
-                burnModifier = Round(burnModifier * 5461d / 4096d);
-            }
             if (move.Name == "アクセルブレイク" && typeCompatibilityRate > 1.0)
             {
                 burnModifier = Round(burnModifier * 5461d / 4096d);
@@ -2220,10 +2220,10 @@ namespace PokemonPartyCaptureSv
         // タイプ相性の倍率を求める
         private double GetTypeCompatibilityRate(string attackType, string defenseType1, string defenseType2, string attackTerastalType, string defenseTerastalType)
         {
-            // A "ステラ" attacker against any terastallized defender returns 2 before the move type
-            // is looked at. A null move type, or one with no row in the chart (such as "なし" or
+            // A "ステラ" move of a "ステラ" attacker against any terastallized defender returns 2.
+            // Otherwise a null move type, or one with no row in the chart (such as "なし" or
             // "ステラ"), gives 1. Pairs missing from a row count as 1.
-            if (attackTerastalType == "ステラ" && defenseTerastalType != "なし")
+            if (attackTerastalType == "ステラ" && attackType == "ステラ" && defenseTerastalType != "なし")
             {
                 return 2;
             }

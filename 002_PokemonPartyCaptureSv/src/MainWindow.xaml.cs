@@ -110,6 +110,7 @@ namespace PokemonPartyCaptureSv
         public static extern bool DeleteObject(IntPtr hObject);
         public MainWindow()
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             // The flag is saved with the settings, so Upgrade runs only on a start where it is not
             // yet set.
             if (!Properties.Settings.Default.IsUpgrated)
@@ -773,7 +774,7 @@ namespace PokemonPartyCaptureSv
                 _myActivePokemon = pokemon;
             }
             _activePokemon = pokemon;
-            if (pokemon.TextBoxName.Text != null)
+            if (pokemon.TextBoxName != null)
             {
                 if (pokemon.Nickname == "")
                 {
@@ -1389,7 +1390,7 @@ namespace PokemonPartyCaptureSv
         /// Finds the party member whose localized name is closest to the OCR text. Names[0] is the
         /// id, so comparison starts at Names[1]. A match is accepted within half that name's
         /// length, so "ガブリアス" allows 2 edits. The lowest distance wins and ties keep the earlier
-        /// member. Indices 0 to 5 are read, so the list must hold at least six members. The matched
+        /// member. At most six members are read, fewer when the list is shorter. The matched
         /// name is written into Nickname, which later nickname lookups use.
         /// </summary>
         private int GetPokemonFromComparedPokemonNameIndex(string testPokemonName, List<Pokemon> pokemons, bool isCheckNicknameAndOrder = false)
@@ -1398,7 +1399,7 @@ namespace PokemonPartyCaptureSv
             var compareValue = 0;
             var index = -1;
             var temporaryNickname = "";
-            for (var i = 0; i < 6; i++)
+            for (var i = 0; i < 6 && i < pokemons.Count; i++)
             {
                 // With isCheckNicknameAndOrder, members that have neither a nickname nor a
                 // send-out order are skipped.
@@ -1866,7 +1867,7 @@ namespace PokemonPartyCaptureSv
                 // previous capture before it is overwritten, and skips the very first one.
                 if (Properties.Settings.Default.IsAutoSave && _isSave)
                 {
-                    SaveImage(this.Name);
+                    SaveImage(Properties.Resources.StringEnemyParty);
                 }
                 _isSave = true;
                 if (_isFullAuto && Properties.Settings.Default.IsPartyPositionAuto)
@@ -1941,11 +1942,15 @@ namespace PokemonPartyCaptureSv
                             // tasks read plain streams and not WPF image objects. Each task gets
                             // its own stream and list.
                             PPCCanvasToMemoryStream(ppcCanvas, memoryStream);
-                            PPCCanvasToMemoryStream(_myPartyWindow.ppcCanvas, memoryStream2);
+                            var isMyImage = _myPartyWindow.ppcCanvas.imageCapture.Source != null;
+                            if (isMyImage)
+                            {
+                                PPCCanvasToMemoryStream(_myPartyWindow.ppcCanvas, memoryStream2);
+                            }
                             var enemyPokemons = _fullAutoModeWindow.EnemyDataWindow.Pokemons;
                             var myPokemons = _fullAutoModeWindow.MyDataWindow.Pokemons;
                             var task1 = Task.Run(() => SetPokemons(_tokenSourceEnemyParty.Token, memoryStream, enemyPokemons));
-                            var task2 = Task.Run(() => SetPokemons(_tokenSourceMyParty.Token, memoryStream2, myPokemons));
+                            var task2 = isMyImage ? Task.Run(() => SetPokemons(_tokenSourceMyParty.Token, memoryStream2, myPokemons)) : Task.FromResult(false);
                             var results = await Task.WhenAll(task1, task2);
                             _tokenSourceEnemyParty = null;
                             _tokenSourceMyParty = null;
@@ -2200,7 +2205,7 @@ namespace PokemonPartyCaptureSv
                     {
                         var xRatio = Properties.Settings.Default.ScreenRectWidth / 1920;
                         var yRatio = Properties.Settings.Default.ScreenRectHeight / 1080;
-                        OpenCvSharp.Cv2.Resize(targetMat, targetMat, OpenCvSharp.Size.Zero, xRatio, yRatio, OpenCvSharp.InterpolationFlags.Cubic);
+                        OpenCvSharp.Cv2.Resize(targetMat, targetMat, new OpenCvSharp.Size(), xRatio, yRatio, OpenCvSharp.InterpolationFlags.Cubic);
                     }
                     OpenCvSharp.Cv2.MatchTemplate(screenMat, targetMat, resultMat, OpenCvSharp.TemplateMatchModes.CCoeffNormed, null);
                     OpenCvSharp.Cv2.MinMaxLoc(resultMat, out _, out double _maxval, out _, out OpenCvSharp.Point maxloc);
@@ -2294,7 +2299,7 @@ namespace PokemonPartyCaptureSv
             _clientResponse.Dispose();
             if (Properties.Settings.Default.IsAutoSave && _isSave)
             {
-                SaveImage(this.Name);
+                SaveImage(Properties.Resources.StringEnemyParty);
             }
             // SelectedValue is the item's Tag: "" for Japanese, "en" for English.
             Properties.Settings.Default.Language = ComboBoxLanguage.SelectedValue.ToString();
@@ -2367,7 +2372,7 @@ namespace PokemonPartyCaptureSv
             {
                 var enemyColor = GetPixelColor(Properties.Settings.Default.EnemyColorPosition.X, Properties.Settings.Default.EnemyColorPosition.Y);
                 var myColor = GetPixelColor(Properties.Settings.Default.MyColorPosition.X, Properties.Settings.Default.MyColorPosition.Y);
-                if (enemyColor == Properties.Settings.Default.EnemyColor && myColor == Properties.Settings.Default.MyColor)
+                if (enemyColor.ToArgb() == Properties.Settings.Default.EnemyColor.ToArgb() && myColor.ToArgb() == Properties.Settings.Default.MyColor.ToArgb())
                 {
                     if (isPopUp)
                     {
@@ -3030,6 +3035,7 @@ namespace PokemonPartyCaptureSv
                     });
                 };
                 canvas.canvasOption.Children.Add(textBox);
+                pokemon.TextBoxName = textBox;
                 Canvas.SetLeft(textBox, 0);
                 Canvas.SetTop(textBox, pokemon.Rect.Top - textBox.FontSize / 2 - 8);
             }
@@ -3050,7 +3056,7 @@ namespace PokemonPartyCaptureSv
         }
         /// <summary>
         /// Enter replaces the member at the box's index with the pokemon named, keeping its screen
-        /// box. The side is chosen by whether the window title contains "相手". An unknown name
+        /// box. The side is the enemy's when the box sits in this window. An unknown name
         /// reverts the text.
         /// </summary>
         private void OnDrawTextKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
@@ -3067,7 +3073,7 @@ namespace PokemonPartyCaptureSv
                 {
                     var parent = Window.GetWindow(textBox);
                     DataWindow dataWindow;
-                    if (parent.Title.Contains("相手"))
+                    if (parent == this)
                     {
                         dataWindow = _fullAutoModeWindow.EnemyDataWindow;
                     }
@@ -3182,6 +3188,10 @@ namespace PokemonPartyCaptureSv
             else
             {
                 dataWindow = _fullAutoModeWindow.MyDataWindow;
+            }
+            if (dataWindow.Pokemon == null)
+            {
+                return;
             }
             if (action == ActionEnum.RankChange)
             {
@@ -3421,7 +3431,7 @@ namespace PokemonPartyCaptureSv
                 }
                 _myPartyWindow.ppcCanvas.ClearInkCanvasAndOption();
             }
-            if (_isFullAuto)
+            if (_isFullAuto && _myPartyWindow.ppcCanvas.imageCapture.Source != null)
             {
                 _myOrder = -1;
                 if (_tokenSourceMyParty != null)
