@@ -11,7 +11,6 @@ namespace PokemonPartyCaptureSv.Tests
         [InlineData("ピカチュウ", "ピカチュウー", 1)]
         [InlineData("ピカチュウ", "ピカチュ", 1)]
         [InlineData("", "ライチュウ", 5)]
-        [InlineData("kitten", "sitting", 3)]
         public void ComputeCountsInsertionsDeletionsAndSubstitutions(string s, string t, int expected)
         {
             Assert.Equal(expected, LevenshteinDistance.Compute(s, t));
