@@ -63,10 +63,14 @@ internal static class FileOperation
     }
 
     /// <summary>
-    /// PNG で保存
+    /// PNG で保存。image が null なら何もしない。
     /// </summary>
     public static void SaveImage(BitmapSource image, string path)
     {
+        if (image == null)
+        {
+            return;
+        }
         var encoder = new PngBitmapEncoder();
         encoder.Frames.Add(BitmapFrame.Create(image));
         using (var stream = new FileStream(path, FileMode.Create))
@@ -76,13 +80,13 @@ internal static class FileOperation
     }
 
     /// <summary>
-    /// left と right を横に並べて PNG で保存。right が null なら left のみ。
+    /// left と right を横に並べて PNG で保存。right が null なら left のみ、left が null なら right のみ。
     /// </summary>
     public static void SaveImage(BitmapSource left, BitmapSource right, string path)
     {
-        if (right == null)
+        if (left == null || right == null)
         {
-            SaveImage(left, path);
+            SaveImage(left ?? right, path);
             return;
         }
         var visual = new DrawingVisual();

@@ -51,13 +51,19 @@ namespace PokemonPartyCaptureSv
             InitializeComponent();
         }
         /// <summary>
-        /// Shows the back image when FileName names an existing file.
+        /// Shows the back image when FileName names an existing file that can be read as a picture.
         /// </summary>
         public void ChangeBackImage()
         {
             if (System.IO.File.Exists(FileName))
             {
-                imageCapture.Source = new BitmapImage(new Uri(FileName));
+                try
+                {
+                    imageCapture.Source = new BitmapImage(new Uri(System.IO.Path.GetFullPath(FileName)));
+                }
+                catch (Exception e) when (e is NotSupportedException || e is System.IO.FileFormatException)
+                {
+                }
             }
         }
         public void WindowSizeChange()
@@ -66,13 +72,15 @@ namespace PokemonPartyCaptureSv
         }
         /// <summary>
         /// Sizes the host window so that the canvas is rect's size, keeping the room of the
-        /// control strip while it is shown.
+        /// control strip while it is shown. The frame is taken from the canvas's layout slot, as
+        /// a canvas taller than its room is arranged at its full size and clipped.
         /// </summary>
         public void WindowSizeChange(Rect rect)
         {
             var window = Window.GetWindow(this);
-            window.Width = rect.Width + window.ActualWidth - ActualWidth;
-            CanvasHeight = rect.Height + window.ActualHeight - ActualHeight;
+            var slot = LayoutInformation.GetLayoutSlot(this);
+            window.Width = rect.Width + window.ActualWidth - slot.Width;
+            CanvasHeight = rect.Height + window.ActualHeight - slot.Height;
             window.Height = CanvasHeight + (hiddenControlGrid.Visibility == Visibility.Visible ? Constants.HiddenControlGrid : 0);
         }
         public void Capture()
