@@ -17,6 +17,7 @@ namespace Updater
         string url = "";
         string fileName = "";
         string localVer = "";
+        string error = "";
         public MainWindow(string[] args)
         {
             InitializeComponent();
@@ -106,13 +107,13 @@ namespace Updater
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex);
+                error = ex.Message;
             }
             return false;
         }
         private async void Window_ContentRendered(object sender, EventArgs e)
         {
-            Task.Delay(5000).Wait();
+            await Task.Delay(5000);
             if (await Task.Run(() =>
             {
                 return Update();
@@ -123,7 +124,7 @@ namespace Updater
             }
             else
             {
-                MessageBox.Show(url + " " + fileName + " " + localVer);
+                MessageBox.Show(url + " " + fileName + " " + localVer + Environment.NewLine + error);
                 Close();
             }
         }
