@@ -114,6 +114,12 @@ namespace PokemonPartyCaptureSv
             else
             {
                 _pokemonUriForComboBoxPokemons.Insert(insertIndex, pokemon.Uri);
+                // The inserted member starts with default stored indexes; those behind it move down.
+                foreach (List<int> indexes in new[] { _varietesIndexes, _abilitiesIndexs, _terastalTypeIndex, _itemsIndexs })
+                {
+                    indexes.Insert(insertIndex, 0);
+                    indexes.RemoveAt(indexes.Count - 1);
+                }
             }
 
             return true;
@@ -141,6 +147,12 @@ namespace PokemonPartyCaptureSv
             // Both lists are removed at the same index so that they stay aligned.
             Pokemons.RemoveAt(removeIndex);
             _pokemonUriForComboBoxPokemons.RemoveAt(removeIndex);
+            // The stored per-slot indexes move up with the members behind the removed one.
+            foreach (List<int> indexes in new[] { _varietesIndexes, _abilitiesIndexs, _terastalTypeIndex, _itemsIndexs })
+            {
+                indexes.RemoveAt(removeIndex);
+                indexes.Add(0);
+            }
         }
 
         /// <summary>
@@ -1064,7 +1076,7 @@ namespace PokemonPartyCaptureSv
             if (e.Key == System.Windows.Input.Key.Return)
             {
                 Pokemon p = FullAutoModeWindow.GetPokemon(TextBoxAddPokemon.Text);
-                if (p != null)
+                if (p != null && Pokemons.Count < 12)
                 {
                     // Pokemons is filled here and not in AddComboBoxPokemons. Both lists must grow
                     // together so that a combo index addresses the same member in each.

@@ -627,7 +627,8 @@ namespace PokemonPartyCaptureSv
                         var moveId = moveData.SelectToken("id").Value<string>();
                         // An unknown move id throws KeyNotFoundException here. Nothing in this
                         // method catches it, so the exception leaves the constructor.
-                        Move move = MoveDictionary[moveId];
+                        // Each species gets its own copy, as Rate differs between species.
+                        Move move = new Move(MoveDictionary[moveId]);
                         move.Id = moveId;
                         move.Rate = moveData.SelectToken("rate").Value<double>();
                         if (PokemonDictionary.ContainsKey(id + form + gender + mega))
@@ -1740,7 +1741,7 @@ namespace PokemonPartyCaptureSv
                 deffModifier = Round(deffModifier * 3072d / 4096d);
             }
 
-            if (defender.Ability.Name == "フラワーギフト" && move.Category == "特殊")
+            if (defender.Ability.Name == "フラワーギフト" && defender.Condition.Weather == "にほんばれ" && move.Category == "特殊")
             {
                 deffModifier = Round(deffModifier * 6144d / 4096d);
             }
@@ -1841,6 +1842,10 @@ namespace PokemonPartyCaptureSv
             }
 
             if (move.Name == "アクセルブレイク" && typeCompatibilityRate > 1.0)
+            {
+                burnModifier = Round(burnModifier * 5461d / 4096d);
+            }
+            if (move.Name == "イナズマドライブ" && typeCompatibilityRate > 1.0)
             {
                 burnModifier = Round(burnModifier * 5461d / 4096d);
             }

@@ -899,14 +899,19 @@ namespace PokemonPartyCaptureSv
                     using (Graphics graphics = Graphics.FromImage(bitmap))
                     using (Graphics fillGraphics = Graphics.FromImage(fillBitmap))
                     {
-                        fillGraphics.FillRectangle(new SolidBrush(backColor), 0, 0, fillBitmap.Width, fillBitmap.Height);
+                        using (var brush = new SolidBrush(backColor))
+                        {
+                            fillGraphics.FillRectangle(brush, 0, 0, fillBitmap.Width, fillBitmap.Height);
+                        }
                         fillGraphics.DrawImage(bitmap, pos, target, System.Drawing.GraphicsUnit.Pixel);
                         // Only pixels brighter than 220 stay white; everything else becomes black
                         // before OCR.
                         using (var mat = fillBitmap.ToMat())
-                        using (var newMat = mat.CvtColor(OpenCvSharp.ColorConversionCodes.RGB2GRAY).Threshold(220, 255, OpenCvSharp.ThresholdTypes.Binary))
+                        using (var grayMat = mat.CvtColor(OpenCvSharp.ColorConversionCodes.RGB2GRAY))
+                        using (var newMat = grayMat.Threshold(220, 255, OpenCvSharp.ThresholdTypes.Binary))
+                        using (var newBitmap = newMat.ToBitmap())
                         {
-                            newMat.ToBitmap().Save(memoryStream, ImageFormat.Png);
+                            newBitmap.Save(memoryStream, ImageFormat.Png);
                         }
                         using (var randomAccessStream = await ConvertToRandomAccessStreamAsync(memoryStream))
                         using (var softwareBitmap = await LoadImageAsync(randomAccessStream))
@@ -1157,10 +1162,16 @@ namespace PokemonPartyCaptureSv
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     IntPtr hbitmap = bitmap.GetHbitmap();
-                    graphics.CopyFromScreen((int)rect.Left, (int)rect.Top, 0, 0, bitmap.Size);
-                    System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    DeleteObject(hbitmap);
-                    return true;
+                    try
+                    {
+                        graphics.CopyFromScreen((int)rect.Left, (int)rect.Top, 0, 0, bitmap.Size);
+                        System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        return true;
+                    }
+                    finally
+                    {
+                        DeleteObject(hbitmap);
+                    }
                 }
             }
             catch
@@ -2126,9 +2137,10 @@ namespace PokemonPartyCaptureSv
                         }
                         if (matchedPokemon != null)
                         {
-                            // The returned object is the shared dictionary entry, and its Rect is
-                            // overwritten on every match. The box is placed 20 (scaled) below the
-                            // crop's top. SetPokemons wraps the entry in a new Pokemon.
+                            // A copy of the shared dictionary entry gets the Rect, so the two
+                            // parallel party reads never write into the same entry. The box is
+                            // placed 20 (scaled) below the crop's top.
+                            matchedPokemon = new Pokemon(matchedPokemon);
                             matchedPokemon.Rect = new Rect(r.Left, r.Top + 20 * ratio, r.Width, r.Height);
                             return matchedPokemon;
                         }

@@ -51,9 +51,9 @@ namespace PokemonPartyCaptureSv
 
             // Pins the right edge to the primary screen width. Example: screen 1920, Left 1815,
             // Width 100, step 10 gives 1925, so Left becomes 1820.
-            if ((Owner.Left + Owner.Width + fluctuation) >= Screen.PrimaryScreen.Bounds.Width)
+            if ((Owner.Left + Owner.Width + fluctuation) >= SystemParameters.PrimaryScreenWidth)
             {
-                Owner.Left = Screen.PrimaryScreen.Bounds.Width - Owner.Width;
+                Owner.Left = SystemParameters.PrimaryScreenWidth - Owner.Width;
             }
             else
             {
@@ -64,9 +64,9 @@ namespace PokemonPartyCaptureSv
         {
             var fluctuation = GetFluctuationCount(StackPanelFluctuation);
 
-            if ((Owner.Top + Owner.Height + fluctuation) >= Screen.PrimaryScreen.Bounds.Height)
+            if ((Owner.Top + Owner.Height + fluctuation) >= SystemParameters.PrimaryScreenHeight)
             {
-                Owner.Top = Screen.PrimaryScreen.Bounds.Height - Owner.Height;
+                Owner.Top = SystemParameters.PrimaryScreenHeight - Owner.Height;
             }
             else
             {
@@ -105,9 +105,9 @@ namespace PokemonPartyCaptureSv
             
             // Left stays fixed, so the width grows only up to the remaining space before the
             // screen's right edge.
-            if ((Owner.Left + Owner.Width + fluctuation) >= Screen.PrimaryScreen.Bounds.Width)
+            if ((Owner.Left + Owner.Width + fluctuation) >= SystemParameters.PrimaryScreenWidth)
             {
-                Owner.Width = Screen.PrimaryScreen.Bounds.Width - Owner.Left;
+                Owner.Width = SystemParameters.PrimaryScreenWidth - Owner.Left;
             }
             else
             {
@@ -118,9 +118,9 @@ namespace PokemonPartyCaptureSv
         {
             var fluctuation = GetFluctuationCount(StackPanelFluctuation);
 
-            if ((Owner.Top + Owner.Height + fluctuation) >= Screen.PrimaryScreen.Bounds.Height)
+            if ((Owner.Top + Owner.Height + fluctuation) >= SystemParameters.PrimaryScreenHeight)
             {
-                Owner.Height = Screen.PrimaryScreen.Bounds.Height - Owner.Top;
+                Owner.Height = SystemParameters.PrimaryScreenHeight - Owner.Top;
             }
             else
             {
