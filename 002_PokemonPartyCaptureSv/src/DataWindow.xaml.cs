@@ -662,19 +662,19 @@ namespace PokemonPartyCaptureSv
             List<int> tmpActualValues = new List<int>();
             // BaseStats is read by position, so it must be in H, A, B, C, D, S order to line up
             // with chars and _effortValues.
-            tmpActualValues.Add(CalcActualValueH(_effortValues[0].Value));
+            tmpActualValues.Add(CalcActualValueH(_effortValues[Constants.IndexH].Value));
             for (int i = 1; i < 6; i++)
             {
                 int actualValue = CalcActualValueABCDS(this.Pokemon.BaseStats[i].Value, _effortValues[i].Value);
                 tmpActualValues.Add(actualValue);
             }
 
-            double H = tmpActualValues[0];
-            double A = tmpActualValues[1];
-            double B = tmpActualValues[2];
-            double C = tmpActualValues[3];
-            double D = tmpActualValues[4];
-            double S = tmpActualValues[5];
+            double H = tmpActualValues[Constants.IndexH];
+            double A = tmpActualValues[Constants.IndexA];
+            double B = tmpActualValues[Constants.IndexB];
+            double C = tmpActualValues[Constants.IndexC];
+            double D = tmpActualValues[Constants.IndexD];
+            double S = tmpActualValues[Constants.IndexS];
 
             // 性格補正の計算
             for (int i = 0; i < _natures.Count; i++)
@@ -684,12 +684,12 @@ namespace PokemonPartyCaptureSv
                 // matches, the stats stay unmultiplied.
                 if (text.Contains(_natures[i].Text))
                 {
-                    H *= _natures[i].Stats[0];
-                    A *= _natures[i].Stats[1];
-                    B *= _natures[i].Stats[2];
-                    C *= _natures[i].Stats[3];
-                    D *= _natures[i].Stats[4];
-                    S *= _natures[i].Stats[5];
+                    H *= _natures[i].Stats[Constants.IndexH];
+                    A *= _natures[i].Stats[Constants.IndexA];
+                    B *= _natures[i].Stats[Constants.IndexB];
+                    C *= _natures[i].Stats[Constants.IndexC];
+                    D *= _natures[i].Stats[Constants.IndexD];
+                    S *= _natures[i].Stats[Constants.IndexS];
                     break;
                 }
             }
@@ -717,7 +717,7 @@ namespace PokemonPartyCaptureSv
         private int CalcActualValueH(int effortValue)
         {
             //⌊((種族値 × 2 ＋ 個体値 ＋ ⌊努力値 ÷ 4⌋) × レベル) ÷ 100⌋ ＋ レベル ＋ 10
-            return (int)(Math.Floor(Math.Floor((double)(Pokemon.BaseStats[0].Value * 2 + 31) + (double)(effortValue / 4)) * 50 / 100) + 60);
+            return (int)(Math.Floor(Math.Floor((double)(Pokemon.BaseStats[Constants.IndexH].Value * 2 + 31) + (double)(effortValue / 4)) * Constants.Level / 100) + Constants.Level + 10);
         }
 
         /// <summary>
@@ -732,7 +732,7 @@ namespace PokemonPartyCaptureSv
             // individual value. Example: base 100 with 252 effort gives ⌊(200 + 31 + 63) × 50 /
             // 100⌋ + 5 = 147 + 5 = 152. effortValue / 4 is integer division, so effort 255 and 252
             // both add 63.
-            return (int)(Math.Floor(Math.Floor((double)(baseStat * 2 + 31) + (double)(effortValue / 4)) * 50 / 100) + 5);
+            return (int)(Math.Floor(Math.Floor((double)(baseStat * 2 + 31) + (double)(effortValue / 4)) * Constants.Level / 100) + 5);
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

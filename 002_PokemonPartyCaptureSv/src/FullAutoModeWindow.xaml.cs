@@ -283,7 +283,7 @@ namespace PokemonPartyCaptureSv
                 pokemon.Type2 = data["type2"];
 
                 // Every species starts at level 50. GetDamage returns null for level 0.
-                pokemon.Level = 50;
+                pokemon.Level = Constants.Level;
 
                 try
                 {
@@ -978,17 +978,17 @@ namespace PokemonPartyCaptureSv
             {
                 // A physical move uses A against B, and a special move uses C against D. The
                 // special cases below override these choices.
-                offtion = (int)attackerStats[1];
-                deftion = (int)defenderStats[2];
-                attackRankRatio = GetRankRatio(attackerRankList[1]);
-                defenseRankRatio = GetRankRatio(defenderRankList[2]);
+                offtion = (int)attackerStats[Constants.IndexA];
+                deftion = (int)defenderStats[Constants.IndexB];
+                attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
+                defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexB]);
             }
             else
             {
-                offtion = (int)attackerStats[3];
-                deftion = (int)defenderStats[4];
-                attackRankRatio = GetRankRatio(attackerRankList[3]);
-                defenseRankRatio = GetRankRatio(defenderRankList[4]);
+                offtion = (int)attackerStats[Constants.IndexC];
+                deftion = (int)defenderStats[Constants.IndexD];
+                attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexC]);
+                defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexD]);
             }
 
             //テラバースト場合は特攻と攻撃比べて高い方採用
@@ -998,12 +998,12 @@ namespace PokemonPartyCaptureSv
                 // attack is strictly greater than the rank-adjusted special attack, so ties stay
                 // special. Under "ステラ" its power is 100.
                 move.Type = attacker.Condition.TerastalType;//テラバーストだけ特殊な処理になるので変更したものをここで渡す
-                double a = (int)attackerStats[1] * GetRankRatio(attackerRankList[1]);
-                double b = (int)attackerStats[3] * GetRankRatio(attackerRankList[3]);
+                double a = (int)attackerStats[Constants.IndexA] * GetRankRatio(attackerRankList[Constants.IndexA]);
+                double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[1];
-                    attackRankRatio = GetRankRatio(attackerRankList[1]);
+                    offtion = (int)attackerStats[Constants.IndexA];
+                    attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
 
@@ -1015,12 +1015,12 @@ namespace PokemonPartyCaptureSv
             if (move.Name == "テラクラスター" && attacker.Condition.TerastalType != "なし")
             {
                 move.Type = attacker.Condition.TerastalType;
-                double a = (int)attackerStats[1] * GetRankRatio(attackerRankList[1]);
-                double b = (int)attackerStats[3] * GetRankRatio(attackerRankList[3]);
+                double a = (int)attackerStats[Constants.IndexA] * GetRankRatio(attackerRankList[Constants.IndexA]);
+                double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[1];
-                    attackRankRatio = GetRankRatio(attackerRankList[1]);
+                    offtion = (int)attackerStats[Constants.IndexA];
+                    attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
             }
@@ -1044,31 +1044,31 @@ namespace PokemonPartyCaptureSv
             {
                 // Only the attacking stat and its rank come from the defender. The defense side is
                 // left unchanged.
-                offtion = (int)defenderStats[1];
-                attackRankRatio = GetRankRatio(defenderRankList[1]);
+                offtion = (int)defenderStats[Constants.IndexA];
+                attackRankRatio = GetRankRatio(defenderRankList[Constants.IndexA]);
             }
             //ボディプレスは自分の防御で計算する。
             if (move.Name == "ボディプレス")
             {
-                offtion = (int)attackerStats[2];
-                attackRankRatio = GetRankRatio(attackerRankList[2]);
+                offtion = (int)attackerStats[Constants.IndexB];
+                attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexB]);
             }
             //サイコショック、サイコブレイク、しんぴのつるぎ
             if (move.Name == "サイコショック" || move.Name == "サイコブレイク" || move.Name == "しんぴのつるぎ")
             {
                 // These moves keep the special attacking stat but hit the defender's B and B rank.
-                deftion = (int)defenderStats[2];
-                defenseRankRatio = GetRankRatio(defenderRankList[2]);
+                deftion = (int)defenderStats[Constants.IndexB];
+                defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexB]);
             }
             //フォトンゲイザーは攻撃と特攻の高い方で計算する
             if (move.Name == "フォトンゲイザー")
             {
-                double a = (int)attackerStats[1] * GetRankRatio(attackerRankList[1]);
-                double b = (int)attackerStats[3] * GetRankRatio(attackerRankList[3]);
+                double a = (int)attackerStats[Constants.IndexA] * GetRankRatio(attackerRankList[Constants.IndexA]);
+                double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[1];
-                    attackRankRatio = GetRankRatio(attackerRankList[1]);
+                    offtion = (int)attackerStats[Constants.IndexA];
+                    attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
             }
@@ -1077,12 +1077,12 @@ namespace PokemonPartyCaptureSv
             {
                 // The two splits are compared with a simplified damage at power 90, using
                 // truncated rank-adjusted stats. Physical wins only when it is strictly higher.
-                int a = (((attacker.Level) * 2 / 5 + 2) * 90 * (int)(attackerStats[1] * GetRankRatio(attackerRankList[1]))) / (int)(defenderStats[2] * GetRankRatio(defenderRankList[2])) / 50;
-                int b = (((attacker.Level) * 2 / 5 + 2) * 90 * (int)(attackerStats[3] * GetRankRatio(attackerRankList[3]))) / (int)(defenderStats[4] * GetRankRatio(defenderRankList[4])) / 50;
+                int a = (((attacker.Level) * 2 / 5 + 2) * 90 * (int)(attackerStats[Constants.IndexA] * GetRankRatio(attackerRankList[Constants.IndexA]))) / (int)(defenderStats[Constants.IndexB] * GetRankRatio(defenderRankList[Constants.IndexB])) / 50;
+                int b = (((attacker.Level) * 2 / 5 + 2) * 90 * (int)(attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]))) / (int)(defenderStats[Constants.IndexD] * GetRankRatio(defenderRankList[Constants.IndexD])) / 50;
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[1];
-                    attackRankRatio = GetRankRatio(attackerRankList[1]);
+                    offtion = (int)attackerStats[Constants.IndexA];
+                    attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
             }
@@ -1242,7 +1242,7 @@ namespace PokemonPartyCaptureSv
                 }
             }
 
-            if (attacker.Ability.Name == "アナライズ" && attackerStats[5] < defenderStats[5])
+            if (attacker.Ability.Name == "アナライズ" && attackerStats[Constants.IndexS] < defenderStats[Constants.IndexS])
             {
                 bdModifier = bdModifier * 5325 / 4096;
             }
@@ -2118,8 +2118,8 @@ namespace PokemonPartyCaptureSv
             }
 
             //防御側の現在のHPに対する%
-            double min = damages[0] / defenderStats[0];
-            double max = damages[1] / defenderStats[0];
+            double min = damages[0] / defenderStats[Constants.IndexH];
+            double max = damages[1] / defenderStats[Constants.IndexH];
 
             damages[2] = min * 100;
             damages[3] = max * 100;

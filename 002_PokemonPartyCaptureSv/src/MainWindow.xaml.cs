@@ -120,7 +120,7 @@ namespace PokemonPartyCaptureSv
             }
             // A CaptureTime outside 250 to 600 ms is reset to its declared default, read from the
             // settings metadata.
-            if (Properties.Settings.Default.CaptureTime < 250 || Properties.Settings.Default.CaptureTime > 600)
+            if (Properties.Settings.Default.CaptureTime < Constants.CaptureTimeMinimum || Properties.Settings.Default.CaptureTime > Constants.CaptureTimeMaximum)
             {
                 Properties.Settings.Default.CaptureTime = int.Parse(Properties.Settings.Default.Properties["CaptureTime"].DefaultValue.ToString());
             }
@@ -908,7 +908,7 @@ namespace PokemonPartyCaptureSv
                         // before OCR.
                         using (var mat = fillBitmap.ToMat())
                         using (var grayMat = mat.CvtColor(OpenCvSharp.ColorConversionCodes.RGB2GRAY))
-                        using (var newMat = grayMat.Threshold(220, 255, OpenCvSharp.ThresholdTypes.Binary))
+                        using (var newMat = grayMat.Threshold(Constants.MatBinaryThreshold, 255, OpenCvSharp.ThresholdTypes.Binary))
                         using (var newBitmap = newMat.ToBitmap())
                         {
                             newBitmap.Save(memoryStream, ImageFormat.Png);
@@ -2020,11 +2020,11 @@ namespace PokemonPartyCaptureSv
         /// </summary>
         private async Task<string> ReadWatingTextAsync(bool isEnemy)
         {
-            double x = 260;
+            double x = Constants.MyWaitingTextX;
             double ratio = Properties.Settings.Default.ScreenRectWidth / 1920;
-            double y = Properties.Settings.Default.ScreenRectY + 884 * ratio;
-            double width = 438 * ratio;
-            double height = 50 * ratio;
+            double y = Properties.Settings.Default.ScreenRectY + Constants.WaitingTextY * ratio;
+            double width = Constants.WaitingTextWidth * ratio;
+            double height = Constants.WaitingTextHeight * ratio;
             var waitingRect = new Rect(Properties.Settings.Default.ScreenRectX + x * ratio, y, width, height);
             var waitingOcrResult = await RectToTextAsync(waitingRect);
             if (waitingOcrResult == null || waitingOcrResult.Text == "")
@@ -2080,11 +2080,11 @@ namespace PokemonPartyCaptureSv
                     x += 10;
                 }
             }
-            width = 110 * ratio;
-            height = 92 * ratio;
+            width = Constants.CutOutPokemonIconWidth * ratio;
+            height = Constants.CutOutPokemonIconHeight * ratio;
             var r = new OpenCvSharp.Rect(
                 (int)(x * ratio + Properties.Settings.Default.PartyMargin),
-                (int)(y * ratio + i * 102 * ratio + Properties.Settings.Default.PartyMargin),
+                (int)(y * ratio + i * Constants.CutOutPokemonIconY * ratio + Properties.Settings.Default.PartyMargin),
                 (int)(width),
                 (int)(height));
             using (var bitmap = new System.Drawing.Bitmap(stream))
@@ -2095,7 +2095,7 @@ namespace PokemonPartyCaptureSv
                 // Brightens by 1.3 and keeps three channels. It then flood-fills from the top-left
                 // corner with black, with a tolerance of 20 per channel, so the background
                 // connected to the corner drops out of the hash.
-                OpenCvSharp.Cv2.ConvertScaleAbs(pokemonMat, pokemonMat, 1.3);
+                OpenCvSharp.Cv2.ConvertScaleAbs(pokemonMat, pokemonMat, Constants.Brightness);
                 OpenCvSharp.Cv2.Split(pokemonMat, out OpenCvSharp.Mat[] mats);
                 OpenCvSharp.Cv2.Merge(new[] { mats[0], mats[1], mats[2] }, pokemonMat);
                 OpenCvSharp.Rect rect;
@@ -2104,7 +2104,7 @@ namespace PokemonPartyCaptureSv
                 // everything else becomes 255, so each external contour outlines a non-white
                 // shape. Boxes smaller than 10×10 are skipped.
                 OpenCvSharp.Cv2.CvtColor(circleMat, circleMat, OpenCvSharp.ColorConversionCodes.RGBA2GRAY);
-                OpenCvSharp.Cv2.Threshold(circleMat, circleMat, 220, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
+                OpenCvSharp.Cv2.Threshold(circleMat, circleMat, Constants.MatBinaryThreshold, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
                 OpenCvSharp.Cv2.FindContours(circleMat, out var points, out var hierarchyIndexes, OpenCvSharp.RetrievalModes.External, OpenCvSharp.ContourApproximationModes.ApproxSimple);
                 foreach (var point in points)
                 {
@@ -2118,7 +2118,7 @@ namespace PokemonPartyCaptureSv
                         // 49×48 gives 48 comparisons per row over 48 rows, a hash of 2304
                         // characters. CalcHammingDistance indexes the stored hash at the same
                         // positions, so stored hashes must be at least this long.
-                        OpenCvSharp.Cv2.Resize(subMat, subMat, new OpenCvSharp.Size(49, 48), 0, 0, OpenCvSharp.InterpolationFlags.Area);
+                        OpenCvSharp.Cv2.Resize(subMat, subMat, new OpenCvSharp.Size(Constants.ReSizeWidth, Constants.ReSizeHeight), 0, 0, OpenCvSharp.InterpolationFlags.Area);
                         OpenCvSharp.Cv2.CvtColor(subMat, subMat, OpenCvSharp.ColorConversionCodes.RGBA2GRAY);
                         var dHash1 = Createhash(subMat);
                         var minHummingDistance = 10000;
@@ -2742,7 +2742,7 @@ namespace PokemonPartyCaptureSv
         private void Window_MouseEnter(object sender, MouseEventArgs e)
         {
             ppcCanvas.CanvasHeight = this.Height;
-            this.Height = ppcCanvas.CanvasHeight + 100;
+            this.Height = ppcCanvas.CanvasHeight + Constants.HiddenControlGrid;
             ppcCanvas.hiddenControlGrid.Visibility = Visibility.Visible;
             hiddenMenuGrid.Visibility = Visibility.Visible;
         }
@@ -2876,7 +2876,7 @@ namespace PokemonPartyCaptureSv
                 {
                     if (MessageBox.Show(Properties.Resources.StringUpdateAvailable, "Update", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     {
-                        Process.Start("Updater", Properties.Resources.StringAppUrl + " " + Properties.Resources.StringAppName + " " + currentVersion);
+                        Process.Start(Constants.UpdaterName, Properties.Resources.StringAppUrl + " " + Properties.Resources.StringAppName + " " + currentVersion);
                         this.Close();
                     }
                 }
