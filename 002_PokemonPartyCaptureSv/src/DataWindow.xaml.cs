@@ -665,8 +665,7 @@ namespace PokemonPartyCaptureSv
             tmpActualValues.Add(CalcActualValueH(_effortValues[Constants.IndexH].Value));
             for (int i = 1; i < 6; i++)
             {
-                int actualValue = CalcActualValueABCDS(this.Pokemon.BaseStats[i].Value, _effortValues[i].Value);
-                tmpActualValues.Add(actualValue);
+                tmpActualValues.Add(CalcActualValueABCDS(this.Pokemon.BaseStats[i].Value, _effortValues[i].Value));
             }
 
             double H = tmpActualValues[Constants.IndexH];
@@ -704,9 +703,7 @@ namespace PokemonPartyCaptureSv
             S = Math.Floor(S);
 
             // This "H-A-B-C-D-S" form is what GetStats and GetStatsCalcRankS split on '-'.
-            string stat = $"{H}-{A}-{B}-{C}-{D}-{S}";
-
-            ComboBoxStats.Text = stat;
+            ComboBoxStats.Text = $"{H}-{A}-{B}-{C}-{D}-{S}";
         }
 
         /// <summary>
@@ -717,7 +714,7 @@ namespace PokemonPartyCaptureSv
         private int CalcActualValueH(int effortValue)
         {
             //⌊((種族値 × 2 ＋ 個体値 ＋ ⌊努力値 ÷ 4⌋) × レベル) ÷ 100⌋ ＋ レベル ＋ 10
-            return (int)(Math.Floor(Math.Floor((double)(Pokemon.BaseStats[Constants.IndexH].Value * 2 + 31) + (double)(effortValue / 4)) * Constants.Level / 100) + Constants.Level + 10);
+            return (int)(Math.Floor(Math.Floor((double)(Pokemon.BaseStats[Constants.IndexH].Value * 2 + 31) + effortValue / 4) * Constants.Level / 100) + Constants.Level + 10);
         }
 
         /// <summary>
@@ -732,7 +729,7 @@ namespace PokemonPartyCaptureSv
             // individual value. Example: base 100 with 252 effort gives ⌊(200 + 31 + 63) × 50 /
             // 100⌋ + 5 = 147 + 5 = 152. effortValue / 4 is integer division, so effort 255 and 252
             // both add 63.
-            return (int)(Math.Floor(Math.Floor((double)(baseStat * 2 + 31) + (double)(effortValue / 4)) * Constants.Level / 100) + 5);
+            return (int)(Math.Floor(Math.Floor((double)(baseStat * 2 + 31) + effortValue / 4) * Constants.Level / 100) + 5);
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

@@ -287,8 +287,7 @@ namespace PokemonPartyCaptureSv
 
                 try
                 {
-                    Uri testUri = new Uri("pack://application:,,,/Resources/PokemonPictures/Sv/" + pokemon.Id + ".png");
-                    pokemon.Uri = testUri;
+                    pokemon.Uri = new Uri("pack://application:,,,/Resources/PokemonPictures/Sv/" + pokemon.Id + ".png");
                 }
                 catch
                 {
@@ -556,12 +555,12 @@ namespace PokemonPartyCaptureSv
                 var dict = (JToken.Parse(fs.ReadToEnd())).Children();
                 foreach (JToken data in dict)
                 {
-                    var dictIdName = (int)data.SelectToken("pokeDexNum").Value<int>();
+                    var dictIdName = data.SelectToken("pokeDexNum").Value<int>();
                     // Example: pokeDexNum 25 and formID 1 give the form key "025_001" and the id
                     // "0025". When the form name is not regional or a gender, the form number 1
                     // gives "-01", so the key becomes "0025-01".
                     string idName = String.Format("{0:000}", dictIdName);
-                    var pokeId = (int)data.SelectToken("formID").Value<int>();
+                    var pokeId = data.SelectToken("formID").Value<int>();
                     string pokeIdForm = idName + "_" + String.Format("{0:000}", pokeId);
 
                     var movesData = data.SelectToken("waza");
@@ -946,8 +945,7 @@ namespace PokemonPartyCaptureSv
             // 技の威力が導出できない場合はnullを返す
             int power;
             // A power text that does not parse as an int gives null.
-            bool canParse = int.TryParse(move.Power, out power);
-            if (!canParse)
+            if (!int.TryParse(move.Power, out power))
             {
                 return null;
             }
@@ -1395,7 +1393,6 @@ namespace PokemonPartyCaptureSv
                 if (!clearFlag)
                 {
                     bdModifier = bdModifier * 6144 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
 
@@ -1403,35 +1400,30 @@ namespace PokemonPartyCaptureSv
             if (move.Name == "Ｇのちから" && attacker.Condition.IsGravity)
             {
                 bdModifier = bdModifier * 6144 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //ワイドフォース
             if (move.Name == "ワイドフォース" && attacker.Condition.Field == "サイコフィールド")
             {
                 bdModifier = bdModifier * 6144 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //でんきだめ
             if (move.Type == "でんき" && attacker.Condition.IsElectrification)
             {
                 bdModifier = bdModifier * 8192 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //からげんき
             if (move.Name == "からげんき" && attacker.Condition.StatusAilment != "")
             {
                 bdModifier = bdModifier * 8192 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //しおみず
             if (move.Name == "しおみず" && defender.Condition.Hp <= 50)
             {
                 bdModifier = bdModifier * 8192 / 4096;
-                bdModifier = (int)bdModifier;
             }
             //ベノムショック
             if (move.Name == "ベノムショック")
@@ -1439,7 +1431,6 @@ namespace PokemonPartyCaptureSv
                 if (defender.Condition.StatusAilment == "どく" || defender.Condition.StatusAilment == "もうどく")
                 {
                     bdModifier = bdModifier * 8192 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
 
@@ -1447,14 +1438,12 @@ namespace PokemonPartyCaptureSv
             if (move.Name == "かたきうち" && attacker.Condition.IsDownNow)
             {
                 bdModifier = bdModifier * 8192 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //ライジングボルト
             if (move.Name == "ライジングボルト" && attacker.Condition.Field == "エレキフィールド")
             {
                 bdModifier = bdModifier * 8192 / 4096;
-                bdModifier = (int)bdModifier;
             }
 
             //フィールド効果
@@ -1463,7 +1452,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Name == "じしん" || move.Name == "じならし")
                 {
                     bdModifier = bdModifier * 2048 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
             if (attacker.Condition.Field == "ミストフィールド")
@@ -1471,7 +1459,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "ドラゴン")
                 {
                     bdModifier = bdModifier * 2048 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
             if (attacker.Condition.Field == "エレキフィールド")
@@ -1479,7 +1466,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "でんき")
                 {
                     bdModifier = bdModifier * 5325 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
             if (attacker.Condition.Field == "グラスフィールド")
@@ -1487,7 +1473,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "くさ")
                 {
                     bdModifier = bdModifier * 5325 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
 
@@ -1496,7 +1481,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "エスパー")
                 {
                     bdModifier = bdModifier * 5325 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
 
@@ -1505,7 +1489,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "ほのお")
                 {
                     bdModifier = bdModifier * 1352 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
             if (attacker.Condition.IsPlayingInMud)//でんき技の威力を1/3に
@@ -1513,7 +1496,6 @@ namespace PokemonPartyCaptureSv
                 if (move.Type == "でんき")
                 {
                     bdModifier = bdModifier * 1352 / 4096;
-                    bdModifier = (int)bdModifier;
                 }
             }
             // power and bdModifier are both int, so this is integer division and the fraction is
@@ -1720,9 +1702,7 @@ namespace PokemonPartyCaptureSv
 
             // Example: 225 * 6144 / 4096 = 337.5, which RoundingToNearest brings down to 337. The
             // result is then held at 1 or more.
-            double attack2dot83 = (attack2dot6 * attackModifier / 4096d);
-
-            attack2dot6 = RoundingToNearest(attack2dot83);
+            attack2dot6 = RoundingToNearest(attack2dot6 * attackModifier / 4096d);
             if (attack2dot6 < 1)
             {
                 attack2dot6 = 1;
@@ -1810,8 +1790,7 @@ namespace PokemonPartyCaptureSv
                 }
             }
 
-            var deff2dot83 = (deff2dot6 * deffModifier / 4096d);
-            deff2dot6 = RoundingToNearest(deff2dot83);
+            deff2dot6 = RoundingToNearest(deff2dot6 * deffModifier / 4096d);
             if (deff2dot6 < 1)
             {
                 deff2dot6 = 1;
@@ -1958,30 +1937,25 @@ namespace PokemonPartyCaptureSv
             {
                 // The weather here is read from the defender's condition. The halving rounds
                 // halves down, so 55 becomes 27.
-                double b = dmg * 2048 / 4096d;
-                dmg = RoundingToNearest(b);
+                dmg = RoundingToNearest(dmg * 2048 / 4096d);
             }
             if (move.Type == "みず" && defender.Condition.Weather == "にほんばれ")
             {
-                double b = dmg * 2048 / 4096d;
-                dmg = RoundingToNearest(b);
+                dmg = RoundingToNearest(dmg * 2048 / 4096d);
             }
             if (move.Type == "ほのお" && defender.Condition.Weather == "にほんばれ")
             {
-                double b = dmg * 6144 / 4096d;
-                dmg = RoundingToNearest(b);
+                dmg = RoundingToNearest(dmg * 6144 / 4096d);
             }
             if (move.Type == "みず" && defender.Condition.Weather == "あめ")
             {
-                double b = dmg * 6144 / 4096d;
-                dmg = RoundingToNearest(b);
+                dmg = RoundingToNearest(dmg * 6144 / 4096d);
             }
 
             if (defender.Condition.PreviewTurnsMove != null
                 && defender.Condition.PreviewTurnsMove.Name == "きょけんとつげき")
             {
-                double b = dmg * 8192 / 4096d;
-                dmg = RoundingToNearest(b);
+                dmg = RoundingToNearest(dmg * 8192 / 4096d);
             }
 
             //乱数補正
@@ -2118,11 +2092,8 @@ namespace PokemonPartyCaptureSv
             }
 
             //防御側の現在のHPに対する%
-            double min = damages[0] / defenderStats[Constants.IndexH];
-            double max = damages[1] / defenderStats[Constants.IndexH];
-
-            damages[2] = min * 100;
-            damages[3] = max * 100;
+            damages[2] = damages[0] / defenderStats[Constants.IndexH] * 100;
+            damages[3] = damages[1] / defenderStats[Constants.IndexH] * 100;
 
             // The percentage is first raised to two decimals, then Math.Round takes it to one
             // decimal, with midpoints going to the even digit. Example: 104.516 becomes 104.52,

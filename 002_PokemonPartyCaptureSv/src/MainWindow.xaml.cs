@@ -485,12 +485,7 @@ namespace PokemonPartyCaptureSv
             {
                 ppcCanvas = _myPartyWindow.ppcCanvas;
             }
-            var pokemonOptionDrawEnum = DrawPokemonOption(pokemon, ppcCanvas, ActionEnum.Hp, $"HP {pokemon.Condition.Hp}%");
-            if (pokemonOptionDrawEnum != PokemonOptionDrawEnum.CanNotDraw)
-            {
-                return pokemonOptionDrawEnum;
-            }
-            return PokemonOptionDrawEnum.CanNotDraw;
+            return DrawPokemonOption(pokemon, ppcCanvas, ActionEnum.Hp, $"HP {pokemon.Condition.Hp}%");
         }
         /// <summary>
         /// Reads the two message-box lines as separate OCR passes, merges their lines in order and
@@ -896,7 +891,6 @@ namespace PokemonPartyCaptureSv
                     var pos = new System.Drawing.Rectangle(Properties.Settings.Default.MessageMargin, Properties.Settings.Default.MessageMargin, bitmap.Width, bitmap.Height);
                     // This read needs an area of at least 3×3; smaller areas throw and yield null.
                     var backColor = bitmap.GetPixel(2, 2);
-                    using (Graphics graphics = Graphics.FromImage(bitmap))
                     using (Graphics fillGraphics = Graphics.FromImage(fillBitmap))
                     {
                         using (var brush = new SolidBrush(backColor))
@@ -1353,8 +1347,7 @@ namespace PokemonPartyCaptureSv
                 {
                     return null;
                 }
-                var ocrResult = await engine.RecognizeAsync(bitmap);
-                return ocrResult;
+                return await engine.RecognizeAsync(bitmap);
             }
             catch (Exception ex)
             {
@@ -2413,7 +2406,6 @@ namespace PokemonPartyCaptureSv
         /// </summary>
         private string CutOutPokemonName(List<OcrLine> ocrLines, out bool isEnemy, out ActionEnum action, out string option)
         {
-            var texts = new List<string>();
             var lineText = "";
             isEnemy = false;
             action = ActionEnum.Attack;
@@ -2449,7 +2441,7 @@ namespace PokemonPartyCaptureSv
                 lineText += ocrLines.Last().Text.Replace(" ", "");
             }
             lineText = lineText.Replace("!", " ").Replace("！", " ").Replace("/", " ").Replace("／", " ").Replace(".", " ");
-            texts = lineText.Split(' ').ToList();
+            var texts = lineText.Split(' ').ToList();
             foreach (var anotherName in _anotherNamesList)
             {
                 for (var i = 0; i < texts.Count; i++)
@@ -2893,8 +2885,7 @@ namespace PokemonPartyCaptureSv
         private async Task<SoftwareBitmap> LoadImageAsync(IRandomAccessStream stream)
         {
             var decoder = await BitmapDecoder.CreateAsync(stream);
-            var softwareBitmap = await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
-            return softwareBitmap;
+            return await decoder.GetSoftwareBitmapAsync(BitmapPixelFormat.Bgra8, BitmapAlphaMode.Premultiplied);
         }
         /// <summary>
         /// Counts the battle. Only Win and Lose raise their own counters, so any other type counts
