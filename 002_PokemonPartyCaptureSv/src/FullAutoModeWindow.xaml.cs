@@ -147,18 +147,18 @@ namespace PokemonPartyCaptureSv
         }
 
         // ポケモン名リストに読み取ったポケモン名を追加
-        public void AddReadPokemonName(string testPokemonName)
+        public void AddReadPokemonName(string pokemonName)
         {
             // Nothing is added until the list holds at least its header, and empty names are
             // ignored. New names go on top. Duplicates are checked only among the first seven
             // entries, so a name further down can be added again.
-            if (ReadPokemonNames.Count > 0 && testPokemonName != "")
+            if (ReadPokemonNames.Count > 0 && pokemonName != "")
             {
                 int count = ReadPokemonNames.Count >= 7 ? 7 : ReadPokemonNames.Count;
                 bool alreadyExist = false;
                 for (int i = 0; i < count; i++)
                 {
-                    if (ReadPokemonNames[i] == testPokemonName)
+                    if (ReadPokemonNames[i] == pokemonName)
                     {
                         alreadyExist = true;
                     }
@@ -166,13 +166,13 @@ namespace PokemonPartyCaptureSv
 
                 if (!alreadyExist)
                 {
-                    ReadPokemonNames.Insert(0, testPokemonName);
+                    ReadPokemonNames.Insert(0, pokemonName);
                 }
             }
         }
         public void AddReadMessage(bool enemy, ActionEnum action, string pokemonName, string option)
         {
-            var action_dict = new Dictionary<ActionEnum, string>(){
+            var actionTexts = new Dictionary<ActionEnum, string>(){
                 { ActionEnum.None, "ない" },
                 { ActionEnum.SentOut, "繰り出した" },
                 { ActionEnum.Attack, "攻撃or変化技" },
@@ -206,7 +206,7 @@ namespace PokemonPartyCaptureSv
                 text += "自分";
             }
 
-            text += " " + pokemonName + " " + action_dict[action];
+            text += " " + pokemonName + " " + actionTexts[action];
 
             if (option != null)
             {
@@ -263,8 +263,8 @@ namespace PokemonPartyCaptureSv
         //stats.csvを読み取る
         public bool LoadStatsCsv()
         {
-            var dict = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/stats.csv")).Stream);
-            foreach (ICsvLine data in dict)
+            var lines = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/stats.csv")).Stream);
+            foreach (ICsvLine data in lines)
             {
                 Pokemon pokemon = new Pokemon();
                 pokemon.Id = data["id"];
@@ -305,8 +305,8 @@ namespace PokemonPartyCaptureSv
         {
             try
             {
-                var dict = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/waza.csv")).Stream);
-                foreach (ICsvLine data in dict)
+                var lines = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/waza.csv")).Stream);
+                foreach (ICsvLine data in lines)
                 {
                     Move move = new Move();
                     move.Id = data["id"];
@@ -334,13 +334,13 @@ namespace PokemonPartyCaptureSv
             return true;
         }
 
-        //items.csvを読み込む
+        //motimono.csvを読み込む
         public bool LoadItemsCsv()
         {
             try
             {
-                var dict = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/motimono.csv")).Stream);
-                foreach (ICsvLine data in dict)
+                var lines = CsvReader.ReadFromStream(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/motimono.csv")).Stream);
+                foreach (ICsvLine data in lines)
                 {
                     _itemDictionary.Add(data["id"], data["name"]);
                 }
@@ -361,8 +361,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/abilities.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         var ability = new Ability();
                         ability.Id = data["id"];
@@ -391,8 +391,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/zkn_form_ja.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         _formDictionary.Add(data["id"], data["name"]);
                     }
@@ -412,8 +412,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/brute_force_applicable_move.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         _bruteForceApplicableMoveList.Add(data["name"]);
                     }
@@ -432,8 +432,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/cutting_ability_move.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         _cuttingAbilityMoveList.Add(data["name"]);
                     }
@@ -452,8 +452,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/punching_move.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         _punchingMoveList.Add(data["name"]);
                     }
@@ -472,8 +472,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/plate_etc.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         string[] temp = { data["name"], data["type"] };
                         _plateEtcList.Add(temp);
@@ -493,8 +493,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/sound_move.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         _soundMoveList.Add(data["name"]);
                     }
@@ -513,8 +513,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/can_not_lost_item.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         string[] temp = { data["name"], data["item"] };
                         _canNotLostItemList.Add(temp);
@@ -534,8 +534,8 @@ namespace PokemonPartyCaptureSv
                 StreamResourceInfo info = Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/halve_berry.csv"));
                 using (StreamReader fs = new StreamReader(info.Stream))
                 {
-                    var dict = CsvReader.ReadFromStream(info.Stream);
-                    foreach (ICsvLine data in dict)
+                    var lines = CsvReader.ReadFromStream(info.Stream);
+                    foreach (ICsvLine data in lines)
                     {
                         string[] temp = { data["name"], data["type"] };
                         _halveBerryList.Add(temp);
@@ -552,25 +552,25 @@ namespace PokemonPartyCaptureSv
         {
             using (StreamReader fs = new StreamReader(Application.GetResourceStream(new Uri("pack://application:,,,/" + "Resources/pokes_rate.json")).Stream))
             {
-                var dict = (JToken.Parse(fs.ReadToEnd())).Children();
-                foreach (JToken data in dict)
+                var entries = (JToken.Parse(fs.ReadToEnd())).Children();
+                foreach (JToken data in entries)
                 {
-                    var dictIdName = data.SelectToken("pokeDexNum").Value<int>();
+                    var pokedexNumber = data.SelectToken("pokeDexNum").Value<int>();
                     // Example: pokeDexNum 25 and formID 1 give the form key "025_001" and the id
                     // "0025". When the form name is not regional or a gender, the form number 1
                     // gives "-01", so the key becomes "0025-01".
-                    string idName = String.Format("{0:000}", dictIdName);
-                    var pokeId = data.SelectToken("formID").Value<int>();
-                    string pokeIdForm = idName + "_" + String.Format("{0:000}", pokeId);
+                    string pokedexNumberText = String.Format("{0:000}", pokedexNumber);
+                    var formNumber = data.SelectToken("formID").Value<int>();
+                    string formKey = pokedexNumberText + "_" + String.Format("{0:000}", formNumber);
 
                     var movesData = data.SelectToken("waza");
                     var items = data.SelectToken("motimono");
                     var abilities = data.SelectToken("tokusei");
 
-                    string id = String.Format("{0:0000}", dictIdName);
+                    string id = String.Format("{0:0000}", pokedexNumber);
                     string form = "-00";
                     string gender = "";
-                    string mega = "";
+                    string region = "";
 
                     // For this id, the rate data goes to the "-ma" key and is also added to the
                     // "-fe" key, which must exist or the indexer throws.
@@ -579,31 +579,31 @@ namespace PokemonPartyCaptureSv
                         gender = "-ma";
                     }
 
-                    if (_formDictionary.ContainsKey(pokeIdForm))
+                    if (_formDictionary.ContainsKey(formKey))
                     {
-                        string formName = _formDictionary[pokeIdForm];
+                        string formName = _formDictionary[formKey];
                         formName = formName.Replace("のすがた", "");
                         if (formName == "アローラ")
                         {
                             // A regional form becomes a suffix, and form stays "-00".
-                            mega = "-al";
+                            region = "-al";
                         }
                         else if (formName == "ガラル")
                         {
-                            mega = "-gl";
+                            region = "-gl";
                         }
                         else if (formName == "ヒスイ")
                         {
-                            mega = "-hi";
+                            region = "-hi";
                         }
                         else if (formName == "パルデア")
                         {
-                            mega = "-pa";
+                            region = "-pa";
                         }
                         //alやbaですらない"-"で表示されるフォルムがあるので対応
-                        if (mega == "" && !pokeIdForm.EndsWith("0"))
+                        if (region == "" && !formKey.EndsWith("0"))
                         {
-                            form = String.Format("-{0:00}", pokeId);
+                            form = String.Format("-{0:00}", formNumber);
                         }
                         // A gender form name overrides any form number back to "-00".
                         if (formName == "オス")
@@ -630,13 +630,13 @@ namespace PokemonPartyCaptureSv
                         Move move = new Move(MoveDictionary[moveId]);
                         move.Id = moveId;
                         move.Rate = moveData.SelectToken("rate").Value<double>();
-                        if (PokemonDictionary.ContainsKey(id + form + gender + mega))
+                        if (PokemonDictionary.ContainsKey(id + form + gender + region))
                         {
-                            PokemonDictionary[id + form + gender + mega].Moves.Add(move);
+                            PokemonDictionary[id + form + gender + region].Moves.Add(move);
 
                             if (id == "0668")
                             {
-                                PokemonDictionary[id + form + "-fe" + mega].Moves.Add(move);
+                                PokemonDictionary[id + form + "-fe" + region].Moves.Add(move);
 
                             }
                         }
@@ -651,13 +651,13 @@ namespace PokemonPartyCaptureSv
                         var itemId = itemData.SelectToken("id").Value<string>();
                         string item = _itemDictionary[itemId];
 
-                        if (PokemonDictionary.ContainsKey(id + form + gender + mega))
+                        if (PokemonDictionary.ContainsKey(id + form + gender + region))
                         {
-                            PokemonDictionary[id + form + gender + mega].Items.Add(item);
+                            PokemonDictionary[id + form + gender + region].Items.Add(item);
 
                             if (id == "0668")
                             {
-                                PokemonDictionary[id + form + "-fe" + mega].Items.Add(item);
+                                PokemonDictionary[id + form + "-fe" + region].Items.Add(item);
 
                             }
                         }
@@ -671,12 +671,12 @@ namespace PokemonPartyCaptureSv
                         // GetAbility(int) returns null for an unknown id, and that null is still
                         // added.
                         var ability = GetAbility(Int32.Parse(abilityData.SelectToken("id").Value<string>()));
-                        if (PokemonDictionary.ContainsKey(id + form + gender + mega))
+                        if (PokemonDictionary.ContainsKey(id + form + gender + region))
                         {
-                            PokemonDictionary[id + form + gender + mega].Abilities.Add(ability);
+                            PokemonDictionary[id + form + gender + region].Abilities.Add(ability);
                             if (id == "0668")
                             {
-                                PokemonDictionary[id + form + "-fe" + mega].Abilities.Add(ability);
+                                PokemonDictionary[id + form + "-fe" + region].Abilities.Add(ability);
 
                             }
                         }
@@ -708,8 +708,8 @@ namespace PokemonPartyCaptureSv
                     }
                     if (PokemonDictionary.ContainsKey(newId))
                     {
-                        var formerStylePokemon = PokemonDictionary[newId];
-                        kvp.Value.Moves = formerStylePokemon.Moves;
+                        var pokemon = PokemonDictionary[newId];
+                        kvp.Value.Moves = pokemon.Moves;
 
                     }
                 }
@@ -759,11 +759,11 @@ namespace PokemonPartyCaptureSv
 
         public static List<Pokemon> GetPokemonSpecies(string id)
         {
-            List<Pokemon> tempList = new List<Pokemon>();
-            string[] gender = { "", "-ma", "-fe", "-al", "-gl", "-hi", "-pa" };
+            List<Pokemon> species = new List<Pokemon>();
+            string[] suffixes = { "", "-ma", "-fe", "-al", "-gl", "-hi", "-pa" };
             try
             {
-                for (int i = 0; i < gender.Length; i++)
+                for (int i = 0; i < suffixes.Length; i++)
                 {
                     for (int j = 0; j < 30; j++)
                     {
@@ -771,17 +771,17 @@ namespace PokemonPartyCaptureSv
                         // to "0025-29" with each suffix, "" first. An id shorter than five
                         // characters throws in Substring, and the catch returns whatever was
                         // collected.
-                        Pokemon pokemon = GetPokemon(id.Substring(0, 5) + j.ToString("00") + gender[i]);
+                        Pokemon pokemon = GetPokemon(id.Substring(0, 5) + j.ToString("00") + suffixes[i]);
                         if (pokemon != null)
                         {
-                            tempList.Add(pokemon);
+                            species.Add(pokemon);
                         }
                     }
                 }
             }
             catch
             { }
-            return tempList;
+            return species;
         }
         public static Pokemon GetPokemon(string idOrName)
         {
@@ -833,21 +833,21 @@ namespace PokemonPartyCaptureSv
             }
             return ability;
         }
-        public static Move GetMove(string name)
+        public static Move GetMove(string id)
         {
-            if (name == "")
+            if (id == "")
             {
                 return null;
             }
-            Move ability = null;
+            Move move = null;
             try
             {
                 // MoveDictionary is keyed by the id column. An unknown or null key throws inside
                 // the try, so the result is null.
-                ability = MoveDictionary[name];
+                move = MoveDictionary[id];
             }
             catch { }
-            return ability;
+            return move;
         }
 
 
@@ -885,7 +885,7 @@ namespace PokemonPartyCaptureSv
             double[] damages = new double[4];
             List<double> attackerStats = new List<double>();
             List<double> defenderStats = new List<double>();
-            double v = 0.85;
+            double minRandomRatio = 0.85;
             Pokemon attacker;
             Pokemon defender;
 
@@ -893,7 +893,7 @@ namespace PokemonPartyCaptureSv
             List<int> defenderRankList = new List<int>();
             double attackRankRatio;
             double defenseRankRatio;
-            bool abilityTerastalEffect = false;
+            bool auraBreakApplied = false;
 
             // A null return shows as a blank line. Both data windows are created in
             // Window_ContentRendered, so a call before that throws NullReferenceException here.
@@ -969,22 +969,22 @@ namespace PokemonPartyCaptureSv
                 return null;//変化技の場合は、一旦処理を抜ける事にする。
             }
 
-            int offtion;
-            int deftion;
+            int attack;
+            int defense;
             //物理のわざ
             if (move.Category == "物理")
             {
                 // A physical move uses A against B, and a special move uses C against D. The
                 // special cases below override these choices.
-                offtion = (int)attackerStats[Constants.IndexA];
-                deftion = (int)defenderStats[Constants.IndexB];
+                attack = (int)attackerStats[Constants.IndexA];
+                defense = (int)defenderStats[Constants.IndexB];
                 attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                 defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexB]);
             }
             else
             {
-                offtion = (int)attackerStats[Constants.IndexC];
-                deftion = (int)defenderStats[Constants.IndexD];
+                attack = (int)attackerStats[Constants.IndexC];
+                defense = (int)defenderStats[Constants.IndexD];
                 attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexC]);
                 defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexD]);
             }
@@ -1000,7 +1000,7 @@ namespace PokemonPartyCaptureSv
                 double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[Constants.IndexA];
+                    attack = (int)attackerStats[Constants.IndexA];
                     attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
@@ -1017,7 +1017,7 @@ namespace PokemonPartyCaptureSv
                 double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[Constants.IndexA];
+                    attack = (int)attackerStats[Constants.IndexA];
                     attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
@@ -1042,20 +1042,20 @@ namespace PokemonPartyCaptureSv
             {
                 // Only the attacking stat and its rank come from the defender. The defense side is
                 // left unchanged.
-                offtion = (int)defenderStats[Constants.IndexA];
+                attack = (int)defenderStats[Constants.IndexA];
                 attackRankRatio = GetRankRatio(defenderRankList[Constants.IndexA]);
             }
             //ボディプレスは自分の防御で計算する。
             if (move.Name == "ボディプレス")
             {
-                offtion = (int)attackerStats[Constants.IndexB];
+                attack = (int)attackerStats[Constants.IndexB];
                 attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexB]);
             }
             //サイコショック、サイコブレイク、しんぴのつるぎ
             if (move.Name == "サイコショック" || move.Name == "サイコブレイク" || move.Name == "しんぴのつるぎ")
             {
                 // These moves keep the special attacking stat but hit the defender's B and B rank.
-                deftion = (int)defenderStats[Constants.IndexB];
+                defense = (int)defenderStats[Constants.IndexB];
                 defenseRankRatio = GetRankRatio(defenderRankList[Constants.IndexB]);
             }
             //フォトンゲイザーは攻撃と特攻の高い方で計算する
@@ -1065,7 +1065,7 @@ namespace PokemonPartyCaptureSv
                 double b = (int)attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]);
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[Constants.IndexA];
+                    attack = (int)attackerStats[Constants.IndexA];
                     attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
@@ -1079,7 +1079,7 @@ namespace PokemonPartyCaptureSv
                 int b = (((attacker.Level) * 2 / 5 + 2) * 90 * (int)(attackerStats[Constants.IndexC] * GetRankRatio(attackerRankList[Constants.IndexC]))) / (int)(defenderStats[Constants.IndexD] * GetRankRatio(defenderRankList[Constants.IndexD])) / 50;
                 if (a > b)
                 {
-                    offtion = (int)attackerStats[Constants.IndexA];
+                    attack = (int)attackerStats[Constants.IndexA];
                     attackRankRatio = GetRankRatio(attackerRankList[Constants.IndexA]);
                     move.Category = "物理";
                 }
@@ -1123,22 +1123,22 @@ namespace PokemonPartyCaptureSv
             }
 
             //威力補正
-            int bdModifier = 4096;//基本威力変化フェーズ(0x1000)
+            int powerModifier = 4096;//基本威力変化フェーズ(0x1000)
 
             //オーラブレイク
             if (defender.Ability.Name == "オーラブレイク")
             {
-                // abilityTerastalEffect records that the reversed ×3072 aura factor was applied,
+                // auraBreakApplied records that the reversed ×3072 aura factor was applied,
                 // which stops the ×5448 aura boost further down.
                 if (attacker.Ability.Name == "ダークオーラ" && move.Type == "あく")
                 {
-                    abilityTerastalEffect = true;
-                    bdModifier = bdModifier * 3072 / 4096;
+                    auraBreakApplied = true;
+                    powerModifier = powerModifier * 3072 / 4096;
                 }
                 if (attacker.Ability.Name == "フェアリーオーラ" && move.Type == "フェアリー")
                 {
-                    abilityTerastalEffect = true;
-                    bdModifier = bdModifier * 3072 / 4096;
+                    auraBreakApplied = true;
+                    powerModifier = powerModifier * 3072 / 4096;
                 }
             }
 
@@ -1147,7 +1147,7 @@ namespace PokemonPartyCaptureSv
             {
                 if ((attacker.Gender == "♂" && defender.Gender == "♀") || (attacker.Gender == "♀" && defender.Gender == "♂"))
                 {
-                    bdModifier = bdModifier * 3072 / 4096;
+                    powerModifier = powerModifier * 3072 / 4096;
                 }
             }
 
@@ -1155,7 +1155,7 @@ namespace PokemonPartyCaptureSv
             // other count gives no boost.
             if (attacker.Ability.Name == "そうだいしょう" && attacker.Condition.FaintingCount == 1)
             {
-                bdModifier = bdModifier * 4506 / 4096;
+                powerModifier = powerModifier * 4506 / 4096;
             }
 
             //スキン系の特性
@@ -1163,35 +1163,35 @@ namespace PokemonPartyCaptureSv
             {
                 if (move.Type == "でんき")
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
             else if (attacker.Ability.Name == "スカイスキン")
             {
                 if (move.Type == "ひこう")
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
             else if (attacker.Ability.Name == "ノーマルスキン")
             {
                 if (move.Type == "ノーマル")
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
             else if (attacker.Ability.Name == "フェアリースキン")
             {
                 if (move.Type == "フェアリー")
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
             else if (attacker.Ability.Name == "フリーズスキン")
             {
                 if (move.Type == "こおり")
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
 
@@ -1201,7 +1201,7 @@ namespace PokemonPartyCaptureSv
                 string[] ironFistMoves = { "メガトンパンチ", "ほのおのパンチ", "れいとうパンチ", "かみなりパンチ", "ピヨピヨパンチ", "マッハパンチ", "ばくれつパンチ", "きあいパンチ", "コメットパンチ", "シャドーパンチ", "アームハンマー", "アイスハンマー", "バレットパンチ", "ドレインパンチ", "プラズマフィスト", "あんこくきょうだ", "すいりゅうれんだ" };
                 if (ironFistMoves.Contains(move.Name))
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
             else if (attacker.Ability.Name == "すてみ")
@@ -1209,13 +1209,13 @@ namespace PokemonPartyCaptureSv
                 string[] recklessMoves = { "すてみタックル", "ウッドハンマー", "ブレイブバード", "とっしん", "じごくぐるま", "ボルテッカー", "フレアドライブ", "もろはのずつき", "とびひざげり", "アフロブレイク", "ワイルドボルト" };
                 if (recklessMoves.Contains(move.Name))
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                 }
             }
 
             if (attacker.Ability.Name == "そうだいしょう" && attacker.Condition.FaintingCount == 2)
             {
-                bdModifier = bdModifier * 4915 / 4096;
+                powerModifier = powerModifier * 4915 / 4096;
             }
 
             //とうそうしん(同性)
@@ -1223,79 +1223,79 @@ namespace PokemonPartyCaptureSv
             {
                 if ((attacker.Gender == "♂" && defender.Gender == "♂") || (attacker.Gender == "♀" && defender.Gender == "♀"))
                 {
-                    bdModifier = bdModifier * 5120 / 4096;
+                    powerModifier = powerModifier * 5120 / 4096;
                 }
             }
 
             if (attacker.Ability.Name == "ちからずく" && _bruteForceApplicableMoveList.Contains(move.Name))
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             if (attacker.Ability.Name == "すなのちから")
             {
                 if (move.Type == "いわ" || move.Type == "じめん" || move.Type == "はがね")
                 {
-                    bdModifier = bdModifier * 5325 / 4096;
+                    powerModifier = powerModifier * 5325 / 4096;
                 }
             }
 
             if (attacker.Ability.Name == "アナライズ" && attackerStats[Constants.IndexS] < defenderStats[Constants.IndexS])
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             if (attacker.Ability.Name == "かたいツメ" && move.Makes == "直○")
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             if (attacker.Ability.Name == "そうだいしょう" && attacker.Condition.FaintingCount == 3)
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             if (attacker.Ability.Name == "パンクロック" && _soundMoveList.Contains(move.Name))
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             // This is skipped when オーラブレイク already turned the aura into ×3072.
-            if (attacker.Ability.Name == "フェアリーオーラ" && !abilityTerastalEffect && move.Type == "フェアリー")
+            if (attacker.Ability.Name == "フェアリーオーラ" && !auraBreakApplied && move.Type == "フェアリー")
             {
-                bdModifier = bdModifier * 5448 / 4096;
+                powerModifier = powerModifier * 5448 / 4096;
             }
-            if (attacker.Ability.Name == "ダークオーラ" && !abilityTerastalEffect && move.Type == "あく")
+            if (attacker.Ability.Name == "ダークオーラ" && !auraBreakApplied && move.Type == "あく")
             {
-                bdModifier = bdModifier * 5448 / 4096;
+                powerModifier = powerModifier * 5448 / 4096;
             }
 
             if (attacker.Ability.Name == "そうだいしょう" && attacker.Condition.FaintingCount == 4)
             {
-                bdModifier = bdModifier * 5734 / 4096;
+                powerModifier = powerModifier * 5734 / 4096;
             }
 
             if (attacker.Ability.Name == "きれあじ" && _cuttingAbilityMoveList.Contains(move.Name))
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             // The threshold uses the raw power, and 60 itself qualifies.
             if (attacker.Ability.Name == "テクニシャン" && power <= 60)
             {
-                bdModifier = bdModifier * 5448 / 4096;
+                powerModifier = powerModifier * 5448 / 4096;
             }
 
             if (attacker.Ability.Name == "ねつぼうそう" && attacker.Condition.StatusAilment == "やけど")
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             if (attacker.Ability.Name == "どくぼうそう")
             {
                 if (attacker.Condition.StatusAilment == "どく" || attacker.Condition.StatusAilment == "もうどく")
                 {
-                    bdModifier = bdModifier * 6144 / 4096;
+                    powerModifier = powerModifier * 6144 / 4096;
                 }
             }
 
@@ -1304,7 +1304,7 @@ namespace PokemonPartyCaptureSv
                 string[] biteMoves = { "かみつく", "かみくだく", "くらいつく", "どくどくのキバ", "ほのおのキバ", "かみなりのキバ", "こおりのキバ", "サイコファング", "エラがみ" };
                 if (biteMoves.Contains(move.Name))
                 {
-                    bdModifier = bdModifier * 6144 / 4096;
+                    powerModifier = powerModifier * 6144 / 4096;
                 }
             }
 
@@ -1313,58 +1313,58 @@ namespace PokemonPartyCaptureSv
                 string[] pulseMoves = { "あくのはどう", "こんげんのはどう", "だいちのはどう", "はどうだん", "みずのはどう", "りゅうのはどう" };
                 if (pulseMoves.Contains(move.Name))
                 {
-                    bdModifier = bdModifier * 6144 / 4096;
+                    powerModifier = powerModifier * 6144 / 4096;
                 }
             }
 
             if (attacker.Ability.Name == "はがねのせいしん" && move.Type == "はがね")
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             if (attacker.Ability.Name == "そうだいしょう" && attacker.Condition.FaintingCount == 5)
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             if (move.Name == "サイコブレイド" && attacker.Condition.Field == "エレキフィールド")
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             if (defender.Ability.Name == "かんそうはだ" && move.Type == "ほのお")
             {
-                bdModifier = bdModifier * 5120 / 4096;
+                powerModifier = powerModifier * 5120 / 4096;
             }
 
             //持ち物
             if (attacker.Item == "ちからのハチマキ" && move.Category == "物理")
             {
-                bdModifier = bdModifier * 4505 / 4096;
+                powerModifier = powerModifier * 4505 / 4096;
             }
             if (attacker.Item == "ものしりメガネ" && move.Category == "特殊")
             {
-                bdModifier = bdModifier * 4505 / 4096;
+                powerModifier = powerModifier * 4505 / 4096;
             }
 
             if (attacker.Ability.Name == "パンチグローブ" && _punchingMoveList.Contains(move.Name))
             {
-                bdModifier = bdModifier * 4505 / 4096;
+                powerModifier = powerModifier * 4505 / 4096;
             }
 
             // The loop stops at the first name and type match, so at most one plate boost applies.
-            foreach (string[] temp in _plateEtcList)
+            foreach (string[] plateAndType in _plateEtcList)
             {
-                if (attacker.Item == temp[0] && move.Type == temp[1])
+                if (attacker.Item == plateAndType[0] && move.Type == plateAndType[1])
                 {
-                    bdModifier = bdModifier * 4915 / 4096;
+                    powerModifier = powerModifier * 4915 / 4096;
                     break;
                 }
             }
 
             if (attacker.Item == "ノーマルジュエル" && move.Type == "ノーマル")
             {
-                bdModifier = bdModifier * 5325 / 4096;
+                powerModifier = powerModifier * 5325 / 4096;
             }
 
             //ソーラービーム、ソーラーブレード
@@ -1372,7 +1372,7 @@ namespace PokemonPartyCaptureSv
             {
                 if (attacker.Condition.Weather == "あめ" || attacker.Condition.Weather == "すなあらし" || attacker.Condition.Weather == "あられ" || attacker.Condition.Weather == "ゆき")
                 {
-                    bdModifier = bdModifier * 2048 / 4096;
+                    powerModifier = powerModifier * 2048 / 4096;
                 }
             }
 
@@ -1380,70 +1380,70 @@ namespace PokemonPartyCaptureSv
             // _canNotLostItemList.
             if (move.Name == "はたきおとす" && defender.Item != "アイテムなし")
             {
-                bool clearFlag = false;
-                foreach (string[] temp in _canNotLostItemList)
+                bool isUnremovableItem = false;
+                foreach (string[] pokemonAndItem in _canNotLostItemList)
                 {
-                    if (defender.Name == temp[0] && defender.Item == temp[1])
+                    if (defender.Name == pokemonAndItem[0] && defender.Item == pokemonAndItem[1])
                     {
-                        clearFlag = true;
+                        isUnremovableItem = true;
                         break;
                     }
                 }
 
-                if (!clearFlag)
+                if (!isUnremovableItem)
                 {
-                    bdModifier = bdModifier * 6144 / 4096;
+                    powerModifier = powerModifier * 6144 / 4096;
                 }
             }
 
             //Ｇのちから
             if (move.Name == "Ｇのちから" && attacker.Condition.IsGravity)
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             //ワイドフォース
             if (move.Name == "ワイドフォース" && attacker.Condition.Field == "サイコフィールド")
             {
-                bdModifier = bdModifier * 6144 / 4096;
+                powerModifier = powerModifier * 6144 / 4096;
             }
 
             //でんきだめ
             if (move.Type == "でんき" && attacker.Condition.IsElectrification)
             {
-                bdModifier = bdModifier * 8192 / 4096;
+                powerModifier = powerModifier * 8192 / 4096;
             }
 
             //からげんき
             if (move.Name == "からげんき" && attacker.Condition.StatusAilment != "")
             {
-                bdModifier = bdModifier * 8192 / 4096;
+                powerModifier = powerModifier * 8192 / 4096;
             }
 
             //しおみず
             if (move.Name == "しおみず" && defender.Condition.Hp <= 50)
             {
-                bdModifier = bdModifier * 8192 / 4096;
+                powerModifier = powerModifier * 8192 / 4096;
             }
             //ベノムショック
             if (move.Name == "ベノムショック")
             {
                 if (defender.Condition.StatusAilment == "どく" || defender.Condition.StatusAilment == "もうどく")
                 {
-                    bdModifier = bdModifier * 8192 / 4096;
+                    powerModifier = powerModifier * 8192 / 4096;
                 }
             }
 
             //かたきうち
             if (move.Name == "かたきうち" && attacker.Condition.IsDownNow)
             {
-                bdModifier = bdModifier * 8192 / 4096;
+                powerModifier = powerModifier * 8192 / 4096;
             }
 
             //ライジングボルト
             if (move.Name == "ライジングボルト" && attacker.Condition.Field == "エレキフィールド")
             {
-                bdModifier = bdModifier * 8192 / 4096;
+                powerModifier = powerModifier * 8192 / 4096;
             }
 
             //フィールド効果
@@ -1451,28 +1451,28 @@ namespace PokemonPartyCaptureSv
             {
                 if (move.Name == "じしん" || move.Name == "じならし")
                 {
-                    bdModifier = bdModifier * 2048 / 4096;
+                    powerModifier = powerModifier * 2048 / 4096;
                 }
             }
             if (attacker.Condition.Field == "ミストフィールド")
             {
                 if (move.Type == "ドラゴン")
                 {
-                    bdModifier = bdModifier * 2048 / 4096;
+                    powerModifier = powerModifier * 2048 / 4096;
                 }
             }
             if (attacker.Condition.Field == "エレキフィールド")
             {
                 if (move.Type == "でんき")
                 {
-                    bdModifier = bdModifier * 5325 / 4096;
+                    powerModifier = powerModifier * 5325 / 4096;
                 }
             }
             if (attacker.Condition.Field == "グラスフィールド")
             {
                 if (move.Type == "くさ")
                 {
-                    bdModifier = bdModifier * 5325 / 4096;
+                    powerModifier = powerModifier * 5325 / 4096;
                 }
             }
 
@@ -1480,7 +1480,7 @@ namespace PokemonPartyCaptureSv
             {
                 if (move.Type == "エスパー")
                 {
-                    bdModifier = bdModifier * 5325 / 4096;
+                    powerModifier = powerModifier * 5325 / 4096;
                 }
             }
 
@@ -1488,36 +1488,36 @@ namespace PokemonPartyCaptureSv
             {
                 if (move.Type == "ほのお")
                 {
-                    bdModifier = bdModifier * 1352 / 4096;
+                    powerModifier = powerModifier * 1352 / 4096;
                 }
             }
             if (attacker.Condition.IsPlayingInMud)//でんき技の威力を1/3に
             {
                 if (move.Type == "でんき")
                 {
-                    bdModifier = bdModifier * 1352 / 4096;
+                    powerModifier = powerModifier * 1352 / 4096;
                 }
             }
-            // power and bdModifier are both int, so this is integer division and the fraction is
+            // power and powerModifier are both int, so this is integer division and the fraction is
             // dropped before RoundingToNearest sees the value. Example: 60 * 6389 / 4096 = 93,
             // since 93.58 is truncated.
-            double power2dot0 = power * bdModifier / 4096;//威力 端数を捨てる
+            double finalPower = power * powerModifier / 4096;//威力 端数を捨てる
 
-            power2dot0 = RoundingToNearest(power2dot0);
-            if (power2dot0 < 1)
+            finalPower = RoundingToNearest(finalPower);
+            if (finalPower < 1)
             {
-                power2dot0 = 1;
+                finalPower = 1;
             }
 
             // The power is raised to 60 only when the tera type matches the move, the raw power is
             // at least 60 and the modified power fell below 60. Moves whose text contains "先制攻撃"
             // or "連続", and the three named moves, are excluded.
-            if (terastalBoostFlag && power2dot0 < 60 &&
+            if (terastalBoostFlag && finalPower < 60 &&
                 !move.Text.Contains("先制攻撃") &&
                 !move.Text.Contains("連続") &&
                 move.Name != "しおふき" && move.Name != "ふんか" && move.Name != "ドラゴンエナジー" && power >= 60)
             {
-                power2dot0 = 60;
+                finalPower = 60;
             }
 
             //攻撃補正
@@ -1693,19 +1693,19 @@ namespace PokemonPartyCaptureSv
 
             // The rank ratio applies to the raw stat and is truncated before attackModifier.
             // Example: 150 becomes 225 at +1 and 100 at -1.
-            double attack2dot6 = (int)(offtion * attackRankRatio);
+            double finalAttack = (int)(attack * attackRankRatio);
 
             if (attacker.Ability.Name == "はりきり" && move.Category == "物理")
             {
-                attack2dot6 = (int)(attack2dot6 * 3072d / 2048d);
+                finalAttack = (int)(finalAttack * 3072d / 2048d);
             }
 
             // Example: 225 * 6144 / 4096 = 337.5, which RoundingToNearest brings down to 337. The
             // result is then held at 1 or more.
-            attack2dot6 = RoundingToNearest(attack2dot6 * attackModifier / 4096d);
-            if (attack2dot6 < 1)
+            finalAttack = RoundingToNearest(finalAttack * attackModifier / 4096d);
+            if (finalAttack < 1)
             {
-                attack2dot6 = 1;
+                finalAttack = 1;
             }
 
             //防御補正
@@ -1767,14 +1767,14 @@ namespace PokemonPartyCaptureSv
             // rank-adjusted stat and is truncated before deffModifier, so 100 becomes 150. These
             // two checks read defender.Condition.Weather, while the attack-side weather checks
             // read attacker.Condition.Weather.
-            double deff2dot6 = (int)(deftion * defenseRankRatio);
+            double finalDefense = (int)(defense * defenseRankRatio);
             if (defender.Condition.Weather == "すなあらし")
             {
                 if (defender.Type1 == "いわ" || defender.Type2 == "いわ")
                 {
                     if (move.Category == "特殊")
                     {
-                        deff2dot6 = (int)(deff2dot6 * 6144 / 4096d);
+                        finalDefense = (int)(finalDefense * 6144 / 4096d);
                     }
                 }
 
@@ -1785,151 +1785,151 @@ namespace PokemonPartyCaptureSv
                 {
                     if (move.Category == "物理")
                     {
-                        deff2dot6 = (int)(deff2dot6 * 6144 / 4096d);
+                        finalDefense = (int)(finalDefense * 6144 / 4096d);
                     }
                 }
             }
 
-            deff2dot6 = RoundingToNearest(deff2dot6 * deffModifier / 4096d);
-            if (deff2dot6 < 1)
+            finalDefense = RoundingToNearest(finalDefense * deffModifier / 4096d);
+            if (finalDefense < 1)
             {
-                deff2dot6 = 1;
+                finalDefense = 1;
             }
 
             //ダメージ補正
-            int burnModifier = 4096;//0x1000
+            int finalModifier = 4096;//0x1000
 
             // Only one screen halving is ever applied. Aurora Veil is checked only when neither
             // Reflect (for a physical move) nor Light Screen (for a special move) applied.
             if (defender.Condition.IsReflect && move.Category == "物理")
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
             else if (defender.Condition.IsLightScreen && move.Category == "特殊")
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
             else if (defender.Condition.IsAuroraVeil)
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
 
             // ブレインフォース 適用時(威力x5120/4096)
             if (attacker.Ability.Name == "ブレインフォース" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 5120d / 4096d);
+                finalModifier = Round(finalModifier * 5120d / 4096d);
             }
 
             if (move.Name == "アクセルブレイク" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 5461d / 4096d);
+                finalModifier = Round(finalModifier * 5461d / 4096d);
             }
             if (move.Name == "イナズマドライブ" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 5461d / 4096d);
+                finalModifier = Round(finalModifier * 5461d / 4096d);
             }
             if (attacker.Ability.Name == "いろめがね" && typeCompatibilityRate < 1.0 && typeCompatibilityRate != 0)
             {
-                burnModifier = Round(burnModifier * 8192d / 4096d);
+                finalModifier = Round(finalModifier * 8192d / 4096d);
             }
             if (defender.Ability.Name == "もふもふ" && move.Type == "ほのお")
             {
-                burnModifier = Round(burnModifier * 8192d / 4096d);
+                finalModifier = Round(finalModifier * 8192d / 4096d);
             }
 
             if (defender.Ability.Name == "ファントムガード")
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
             if (defender.Ability.Name == "もふもふ" && move.Makes == "直○")
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
 
             if (defender.Ability.Name == "パンクロック")
             {
-                foreach (string temp in _soundMoveList)
+                foreach (string soundMove in _soundMoveList)
                 {
-                    if (move.Name == temp)
+                    if (move.Name == soundMove)
                     {
-                        burnModifier = Round(burnModifier * 2048d / 4096d);
+                        finalModifier = Round(finalModifier * 2048d / 4096d);
                         break;
                     }
                 }
             }
             if (defender.Ability.Name == "こおりのりんぷん" && move.Category == "特殊")
             {
-                burnModifier = Round(burnModifier * 2048d / 4096d);
+                finalModifier = Round(finalModifier * 2048d / 4096d);
             }
 
             if (defender.Ability.Name == "ハードロック" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 3072d / 4096d);
+                finalModifier = Round(finalModifier * 3072d / 4096d);
             }
             if (defender.Ability.Name == "フィルター" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 3072d / 4096d);
+                finalModifier = Round(finalModifier * 3072d / 4096d);
             }
             if (defender.Ability.Name == "プリズムアーマー" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 3072d / 4096d);
+                finalModifier = Round(finalModifier * 3072d / 4096d);
             }
 
             if (attacker.Item == "たつじんのおび" && typeCompatibilityRate > 1.0)
             {
-                burnModifier = Round(burnModifier * 4915d / 4096d);
+                finalModifier = Round(finalModifier * 4915d / 4096d);
             }
 
             if (attacker.Item == "いのちのたま")
             {
-                burnModifier = Round(burnModifier * 5324d / 4096d);
+                finalModifier = Round(finalModifier * 5324d / 4096d);
             }
 
             // The halving needs a super-effective hit and a matching name and type entry. Only the
             // first match counts.
-            foreach (String[] temp in _halveBerryList)
+            foreach (String[] berryAndType in _halveBerryList)
             {
-                if (defender.Item == temp[0] && move.Type == temp[1] && typeCompatibilityRate > 1.0)
+                if (defender.Item == berryAndType[0] && move.Type == berryAndType[1] && typeCompatibilityRate > 1.0)
                 {
-                    burnModifier = Round(burnModifier * 2048d / 4096d);
+                    finalModifier = Round(finalModifier * 2048d / 4096d);
                     break;
                 }
             }
 
             if (move.Name == "ふみつけ" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             if (move.Name == "ハードローラー" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             if (move.Name == "ドラゴンダイブ" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             if (move.Name == "ヒートスタンプ" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             if (move.Name == "フライングプレス" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             if (move.Name == "のしかかり" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
 
             if (move.Name == "ヘビーボンバー" && defender.Condition.IsMinimize)
             {
-                burnModifier = (int)(burnModifier * 8192 / 4096.0d);
+                finalModifier = (int)(finalModifier * 8192 / 4096.0d);
             }
             //ダメージ量を求める
             double dmg = ((attacker.Level * 2 / 5) + 2);
             // At level 50 the first factor is 50 * 2 / 5 + 2 = 22. With power 80, attack 150 and
             // defense 100: 22 * 80 * 150 / 100 = 2640, then 2640 / 50 + 2 = 54.8, truncated to 54.
-            dmg = (int)(dmg * power2dot0 * attack2dot6 / deff2dot6);
+            dmg = (int)(dmg * finalPower * finalAttack / finalDefense);
             dmg = (int)(dmg / 50d + 2);
 
             //天気
@@ -1963,7 +1963,7 @@ namespace PokemonPartyCaptureSv
             // damages[0] holds the highest roll and damages[1] the lowest 85% roll, truncated: 54
             // gives 45 (45.9). From here each end is rounded on its own through STAB, type and the
             // final step.
-            damages[1] = (int)(dmg * v);
+            damages[1] = (int)(dmg * minRandomRatio);
 
             //タイプ一致補正
             if (attacker.Condition.TerastalType != "なし" && attacker.Condition.TerastalType != "ステラ")
@@ -2064,7 +2064,7 @@ namespace PokemonPartyCaptureSv
             if (attacker.Condition.StatusAilment == "やけど" && move.Category == "物理")
             {
                 // The burn halving applies only to physical moves, after the type factor and
-                // before burnModifier, with halves rounded down.
+                // before finalModifier, with halves rounded down.
                 damages[0] = damages[0] * 2048 / 4096d;
                 damages[0] = RoundingToNearest(damages[0]);
                 damages[1] = damages[1] * 2048 / 4096d;
@@ -2072,8 +2072,8 @@ namespace PokemonPartyCaptureSv
             }
 
             //Final補正
-            damages[0] = damages[0] * burnModifier / 4096d;
-            damages[1] = damages[1] * burnModifier / 4096d;
+            damages[0] = damages[0] * finalModifier / 4096d;
+            damages[1] = damages[1] * finalModifier / 4096d;
 
             damages[0] = RoundingToNearest(damages[0]);
             damages[1] = RoundingToNearest(damages[1]);
@@ -2111,20 +2111,20 @@ namespace PokemonPartyCaptureSv
         public static double GetRankRatio(int rank)
         {
             // ステータス補正値
-            double a = 2;
-            double b = 2;
+            double numerator = 2;
+            double denominator = 2;
             if (rank > 0)
             {
-                a = a + rank;
+                numerator = numerator + rank;
             }
             else
             {
-                b = b + rank * -1;
+                denominator = denominator + rank * -1;
             }
             // A positive stage adds to the numerator and a negative stage to the denominator. +2
             // gives 4/2 = 2.0, -1 gives 2/3, -6 gives 2/8 = 0.25, and 0 gives 1. There is no clamp
             // to a range.
-            return a / b;
+            return numerator / denominator;
         }
 
         public void SetEnemyAndMyPokemonMovesDamage()
@@ -2239,19 +2239,19 @@ namespace PokemonPartyCaptureSv
             listViewWindow.Show();
         }
 
-        private int Round(double temp)
+        private int Round(double value)
         {
             // Exact halves go away from zero, so 2.5 becomes 3. Only the attack, defense and final
             // modifiers use this.
-            return (int)(Math.Round(temp, MidpointRounding.AwayFromZero));
+            return (int)(Math.Round(value, MidpointRounding.AwayFromZero));
         }
 
-        private int RoundingToNearest(double temp)
+        private int RoundingToNearest(double value)
         {
             // Rounds to the nearest integer, with exact halves going down: Ceiling(x - 0.5) turns
             // 337.5 into 337 and 337.51 into 338. The stat, power and damage steps use this. The
             // 4096-based modifiers use Round instead, which turns 337.5 into 338.
-            return (int)(Math.Ceiling(temp - 0.5));
+            return (int)(Math.Ceiling(value - 0.5));
         }
     }
 }
