@@ -40,7 +40,7 @@ namespace PokemonPartyCaptureSv
 {
     public partial class MainWindow : Window
     {
-        private static readonly HttpClient _clientResponse = new HttpClient();
+        private static readonly HttpClient _httpClient = new HttpClient();
         private MyPartyWindow _myPartyWindow;
         private FullAutoModeWindow _fullAutoModeWindow;
         private BattleResultWindow _battleResultWindow;
@@ -167,10 +167,10 @@ namespace PokemonPartyCaptureSv
             {
                 ComboBoxLanguage.SelectedValue = Properties.Settings.Default.Language;
             }
-            var binding = new Binding("EnemyPartyMode") { Source = Properties.Settings.Default, Mode = BindingMode.TwoWay };
-            ppcCanvas.comboBoxMode.SetBinding(Selector.SelectedIndexProperty, binding);
-            var binding2 = new Binding("MyPartyMode") { Source = Properties.Settings.Default, Mode = BindingMode.TwoWay };
-            _myPartyWindow.ppcCanvas.comboBoxMode.SetBinding(Selector.SelectedIndexProperty, binding2);
+            var enemyPartyModeBinding = new Binding("EnemyPartyMode") { Source = Properties.Settings.Default, Mode = BindingMode.TwoWay };
+            ppcCanvas.comboBoxMode.SetBinding(Selector.SelectedIndexProperty, enemyPartyModeBinding);
+            var myPartyModeBinding = new Binding("MyPartyMode") { Source = Properties.Settings.Default, Mode = BindingMode.TwoWay };
+            _myPartyWindow.ppcCanvas.comboBoxMode.SetBinding(Selector.SelectedIndexProperty, myPartyModeBinding);
             // Set on every start to Documents\PokemonPartyCaptureSv, so no stored folder survives
             // a restart.
             Properties.Settings.Default.SaveFolderName = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\" + "PokemonPartyCaptureSv";
@@ -350,50 +350,50 @@ namespace PokemonPartyCaptureSv
             var ratio = Properties.Settings.Default.ScreenRectWidth / 1920;
             var halfEnemyAbilityRect1 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfEnemyAbilityRect1.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfEnemyAbilityRect1.Top * ratio, _defaultHalfEnemyAbilityRect1.Width * ratio, _defaultHalfEnemyAbilityRect1.Height * ratio);
             var halfEnemyAbilityRect2 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfEnemyAbilityRect2.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfEnemyAbilityRect2.Top * ratio, _defaultHalfEnemyAbilityRect2.Width * ratio, _defaultHalfEnemyAbilityRect2.Height * ratio);
-            var reducingHalfMyAbilityRect1 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMyAbilityRect1.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMyAbilityRect1.Top * ratio, _defaultHalfMyAbilityRect1.Width * ratio, _defaultHalfMyAbilityRect1.Height * ratio);
-            var reducingHalfMyAbilityRect2 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMyAbilityRect2.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMyAbilityRect2.Top * ratio, _defaultHalfMyAbilityRect2.Width * ratio, _defaultHalfMyAbilityRect2.Height * ratio);
+            var halfMyAbilityRect1 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMyAbilityRect1.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMyAbilityRect1.Top * ratio, _defaultHalfMyAbilityRect1.Width * ratio, _defaultHalfMyAbilityRect1.Height * ratio);
+            var halfMyAbilityRect2 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMyAbilityRect2.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMyAbilityRect2.Top * ratio, _defaultHalfMyAbilityRect2.Width * ratio, _defaultHalfMyAbilityRect2.Height * ratio);
             if (Properties.Settings.Default.IsReadAbility)
             {
                 var enemyPokemons = _fullAutoModeWindow.EnemyDataWindow.Pokemons;
-                var stringAbility = await ReadAbilityAsync(halfEnemyAbilityRect1, halfEnemyAbilityRect2, enemyPokemons);
-                if (stringAbility != null && stringAbility[0] != "" && stringAbility[1] != "")
+                var enemyNameAndAbility = await ReadAbilityAsync(halfEnemyAbilityRect1, halfEnemyAbilityRect2, enemyPokemons);
+                if (enemyNameAndAbility != null && enemyNameAndAbility[0] != "" && enemyNameAndAbility[1] != "")
                 {
-                    var index = GetPokemonFromComparedPokemonNameIndex(stringAbility[0], enemyPokemons, true);
+                    var index = GetPokemonFromComparedPokemonNameIndex(enemyNameAndAbility[0], enemyPokemons, true);
                     if (index >= 0)
                     {
-                        DrawAbilityText(true, enemyPokemons[index], stringAbility[1]);
+                        DrawAbilityText(true, enemyPokemons[index], enemyNameAndAbility[1]);
                     }
                 }
                 var myPokemons = _fullAutoModeWindow.MyDataWindow.Pokemons;
-                var stringMyAbility = await ReadAbilityAsync(reducingHalfMyAbilityRect1, reducingHalfMyAbilityRect2, myPokemons);
-                if (stringMyAbility != null && stringMyAbility[0] != "" && stringMyAbility[1] != "")
+                var myNameAndAbility = await ReadAbilityAsync(halfMyAbilityRect1, halfMyAbilityRect2, myPokemons);
+                if (myNameAndAbility != null && myNameAndAbility[0] != "" && myNameAndAbility[1] != "")
                 {
-                    var index = GetPokemonFromComparedPokemonNameIndex(stringMyAbility[0], myPokemons, true);
+                    var index = GetPokemonFromComparedPokemonNameIndex(myNameAndAbility[0], myPokemons, true);
                     if (index >= 0)
                     {
-                        DrawAbilityText(false, myPokemons[index], stringMyAbility[1]);
+                        DrawAbilityText(false, myPokemons[index], myNameAndAbility[1]);
                     }
                 }
             }
             if (Properties.Settings.Default.IsReadEnemyHpGauge)
             {
                 var fightRect = new Rect(Properties.Settings.Default.ScreenRectX + _defaultFightRect.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultFightRect.Top * ratio, _defaultFightRect.Width * ratio, _defaultFightRect.Height * ratio);
-                var stringFight = await RectToTextAsync(fightRect);
-                if (stringFight != null && stringFight.Text != "")
+                var ocrResult = await RectToTextAsync(fightRect);
+                if (ocrResult != null && ocrResult.Text != "")
                 {
-                    var compareString = stringFight.Text.Replace(" ", "");
+                    var compareString = ocrResult.Text.Replace(" ", "");
                     // The label in the fight area is compared with "ポケモン". The allowed distance is
                     // half the OCR text's own length, so a 4-character read must be within 1 edit.
                     // Only then are the enemy name and the HP gauge read.
                     if (CompareString(compareString, "ポケモン") < compareString.Length / 2)
                     {
                         var pokemonNameRect = new Rect(Properties.Settings.Default.ScreenRectX + _defaultEnemyPokemonNameRect.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultEnemyPokemonNameRect.Top * ratio, _defaultEnemyPokemonNameRect.Width * ratio, _defaultEnemyPokemonNameRect.Height * ratio);
-                        stringFight = await RectToTextAsync(pokemonNameRect);
-                        if (stringFight != null && stringFight.Text != "")
+                        ocrResult = await RectToTextAsync(pokemonNameRect);
+                        if (ocrResult != null && ocrResult.Text != "")
                         {
                             // The name is looked up by nickname, so the enemy must already have
                             // been identified from an earlier message.
-                            var pokemon = GetPokemonFromComparedNickName(stringFight.Text.Replace(" ", ""), _fullAutoModeWindow.EnemyDataWindow.Pokemons);
+                            var pokemon = GetPokemonFromComparedNickName(ocrResult.Text.Replace(" ", ""), _fullAutoModeWindow.EnemyDataWindow.Pokemons);
                             if (pokemon != null)
                             {
                                 var hp = GetHp(true);
@@ -495,26 +495,24 @@ namespace PokemonPartyCaptureSv
         private async Task<bool> ReadMessageAsync()
         {
             var ratio = Properties.Settings.Default.ScreenRectWidth / 1920;
-            var halfMessageRect1 = _defaultHalfMessageRect1;
-            var halfMessageRect2 = _defaultHalfMessageRect2;
-            var reducingHalfMessageRect1 = new Rect(Properties.Settings.Default.ScreenRectX + halfMessageRect1.Left * ratio, Properties.Settings.Default.ScreenRectY + halfMessageRect1.Top * ratio, halfMessageRect1.Width * ratio, halfMessageRect1.Height * ratio);
-            var reducingHalfMessageRect2 = new Rect(Properties.Settings.Default.ScreenRectX + halfMessageRect2.Left * ratio, Properties.Settings.Default.ScreenRectY + halfMessageRect2.Top * ratio, halfMessageRect2.Width * ratio, halfMessageRect2.Height * ratio);
-            var reducingOcrResult1 = await RectToTextAsync(reducingHalfMessageRect1);
-            var reducingOcrResult2 = await RectToTextAsync(reducingHalfMessageRect2);
-            if (reducingOcrResult1 == null || reducingOcrResult2 == null)
+            var halfMessageRect1 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMessageRect1.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMessageRect1.Top * ratio, _defaultHalfMessageRect1.Width * ratio, _defaultHalfMessageRect1.Height * ratio);
+            var halfMessageRect2 = new Rect(Properties.Settings.Default.ScreenRectX + _defaultHalfMessageRect2.Left * ratio, Properties.Settings.Default.ScreenRectY + _defaultHalfMessageRect2.Top * ratio, _defaultHalfMessageRect2.Width * ratio, _defaultHalfMessageRect2.Height * ratio);
+            var ocrResult1 = await RectToTextAsync(halfMessageRect1);
+            var ocrResult2 = await RectToTextAsync(halfMessageRect2);
+            if (ocrResult1 == null || ocrResult2 == null)
             {
                 return false;
             }
-            if (reducingOcrResult1.Text == "" && reducingOcrResult2.Text == "")
+            if (ocrResult1.Text == "" && ocrResult2.Text == "")
             {
                 return false;
             }
             var ocrLines = new List<OcrLine>();
-            foreach (OcrLine ocrLine in reducingOcrResult1.Lines)
+            foreach (OcrLine ocrLine in ocrResult1.Lines)
             {
                 ocrLines.Add(ocrLine);
             }
-            foreach (OcrLine ocrLine in reducingOcrResult2.Lines)
+            foreach (OcrLine ocrLine in ocrResult2.Lines)
             {
                 ocrLines.Add(ocrLine);
             }
@@ -711,15 +709,15 @@ namespace PokemonPartyCaptureSv
                 var loseStreamResourceInfo = Application.GetResourceStream(loseImageUri);
                 leftBitmap.Save(leftMemoryStream, ImageFormat.Png);
                 rightBitmap.Save(rightMemoryStream, ImageFormat.Png);
-                var matchRect1 = TemplateMatchingToRect(winStreamResourceInfo.Stream, leftMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
-                var matchRect2 = TemplateMatchingToRect(loseStreamResourceInfo.Stream, leftMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
-                var matchRect3 = TemplateMatchingToRect(winStreamResourceInfo.Stream, rightMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
-                var matchRect4 = TemplateMatchingToRect(loseStreamResourceInfo.Stream, rightMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
-                if (matchRect1 != Rect.Empty || matchRect4 != Rect.Empty)
+                var winLeftRect = TemplateMatchingToRect(winStreamResourceInfo.Stream, leftMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
+                var loseLeftRect = TemplateMatchingToRect(loseStreamResourceInfo.Stream, leftMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
+                var winRightRect = TemplateMatchingToRect(winStreamResourceInfo.Stream, rightMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
+                var loseRightRect = TemplateMatchingToRect(loseStreamResourceInfo.Stream, rightMemoryStream, Properties.Settings.Default.PokemonPictureThreshold);
+                if (winLeftRect != Rect.Empty || loseRightRect != Rect.Empty)
                 {
                     battleEndTypeEnum = BattleEndTypeEnum.Win;
                 }
-                else if (matchRect2 != Rect.Empty || matchRect3 != Rect.Empty)
+                else if (loseLeftRect != Rect.Empty || winRightRect != Rect.Empty)
                 {
                     battleEndTypeEnum = BattleEndTypeEnum.Lose;
                 }
@@ -887,8 +885,8 @@ namespace PokemonPartyCaptureSv
                     {
                         return null;
                     }
-                    var target = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
-                    var pos = new System.Drawing.Rectangle(Properties.Settings.Default.MessageMargin, Properties.Settings.Default.MessageMargin, bitmap.Width, bitmap.Height);
+                    var sourceRect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
+                    var destRect = new System.Drawing.Rectangle(Properties.Settings.Default.MessageMargin, Properties.Settings.Default.MessageMargin, bitmap.Width, bitmap.Height);
                     // This read needs an area of at least 3×3; smaller areas throw and yield null.
                     var backColor = bitmap.GetPixel(2, 2);
                     using (Graphics fillGraphics = Graphics.FromImage(fillBitmap))
@@ -897,7 +895,7 @@ namespace PokemonPartyCaptureSv
                         {
                             fillGraphics.FillRectangle(brush, 0, 0, fillBitmap.Width, fillBitmap.Height);
                         }
-                        fillGraphics.DrawImage(bitmap, pos, target, System.Drawing.GraphicsUnit.Pixel);
+                        fillGraphics.DrawImage(bitmap, destRect, sourceRect, System.Drawing.GraphicsUnit.Pixel);
                         // Only pixels brighter than 220 stay white; everything else becomes black
                         // before OCR.
                         using (var mat = fillBitmap.ToMat())
@@ -924,18 +922,18 @@ namespace PokemonPartyCaptureSv
         private async Task<string[]> ReadAbilityAsync(Rect rect1, Rect rect2, List<Pokemon> pokemons)
         {
             var nameAndAbility = new string[] { "", "" };
-            var reducingOcrResult1 = await RectToTextAsync(rect1);
-            var reducingOcrResult2 = await RectToTextAsync(rect2);
-            if (reducingOcrResult1 == null || reducingOcrResult2 == null)
+            var ocrResult1 = await RectToTextAsync(rect1);
+            var ocrResult2 = await RectToTextAsync(rect2);
+            if (ocrResult1 == null || ocrResult2 == null)
             {
                 return null;
             }
             var ocrLines = new List<OcrLine>();
-            foreach (OcrLine ocrLine in reducingOcrResult1.Lines)
+            foreach (OcrLine ocrLine in ocrResult1.Lines)
             {
                 ocrLines.Add(ocrLine);
             }
-            foreach (OcrLine ocrLine in reducingOcrResult2.Lines)
+            foreach (OcrLine ocrLine in ocrResult2.Lines)
             {
                 ocrLines.Add(ocrLine);
             }
@@ -1049,7 +1047,7 @@ namespace PokemonPartyCaptureSv
                     }
                 }
                 var compareValue = 1000;
-                var enemyValue = "";
+                var closestItemName = "";
                 foreach (var item in _itemList)
                 {
                     // Every word has at least two characters, so cutting the last one leaves text
@@ -1058,13 +1056,13 @@ namespace PokemonPartyCaptureSv
                     if (subCompareValue < compareValue)
                     {
                         compareValue = subCompareValue;
-                        enemyValue = item.Value.Name;
+                        closestItemName = item.Value.Name;
                     }
                 }
                 if (compareValue < 2)
                 {
                     action = ActionEnum.Item;
-                    option = enemyValue;
+                    option = closestItemName;
                     if (isOmitoosidashi)
                     {
                         // A reveal gives the item to the other side than the first word named.
@@ -1097,7 +1095,7 @@ namespace PokemonPartyCaptureSv
                     else if (isHatakiottioshita)
                     {
                         action = ActionEnum.ItemLost;
-                        option = enemyValue;
+                        option = closestItemName;
                         if (isEnemy)
                         {
                             return newTexts[1];
@@ -1186,7 +1184,7 @@ namespace PokemonPartyCaptureSv
             string[] arrayWin = { "勝った", "かった" };
             string[] arrayLose = { "負けた", "まけた" };
             string[] arrayDraw = { "引き分けだ", "ひきわけだ" };
-            string[] arrayDisConnect = { "選ばれました", "えらばれました" };
+            string[] arraySurrender = { "選ばれました", "えらばれました" };
             string lineText = "";
             foreach (var ocrLine in ocrLines)
             {
@@ -1199,7 +1197,7 @@ namespace PokemonPartyCaptureSv
                 {
                     // The surrender phrase is checked before win or lose, on fragments split at
                     // "が" or "か".
-                    if (CompareBattleStrings(lineText, 'が', arrayDisConnect[j]) || CompareBattleStrings(lineText, 'か', arrayDisConnect[j]))
+                    if (CompareBattleStrings(lineText, 'が', arraySurrender[j]) || CompareBattleStrings(lineText, 'か', arraySurrender[j]))
                     {
                         battleEndTypeEnum = BattleEndTypeEnum.Surrender;
                         return true;
@@ -1362,20 +1360,20 @@ namespace PokemonPartyCaptureSv
         /// </summary>
         private async Task<Pokemon> GetDecisionPokemonAsync(MemoryStream filledMemoryStream, string testPokemonName, bool isEnemy, ActionEnum action)
         {
-            string[] array = new string[]
+            string[] languageTags = new string[]
             {
                 "ja", "en", "de", "fr", "ko", "zh-CN", "zh-TW"
             };
-            foreach (var i in array)
+            foreach (var languageTag in languageTags)
             {
-                var language = new Language(i);
+                var language = new Language(languageTag);
                 using (var filteredRandomAccessStream = await ConvertToRandomAccessStreamAsync(filledMemoryStream))
                 using (var softwareBitmap = await LoadImageAsync(filteredRandomAccessStream))
                 {
-                    var ocrResult2 = await GetOcrResultAsync(softwareBitmap, language);
-                    if (ocrResult2 != null)
+                    var ocrResult = await GetOcrResultAsync(softwareBitmap, language);
+                    if (ocrResult != null)
                     {
-                        testPokemonName = ocrResult2.Text.Replace(" ", "");
+                        testPokemonName = ocrResult.Text.Replace(" ", "");
                         _fullAutoModeWindow.AddReadPokemonName(testPokemonName);
                         if (testPokemonName != null && testPokemonName != "")
                         {
@@ -1461,19 +1459,19 @@ namespace PokemonPartyCaptureSv
         /// <summary>
         /// Fuzzy match behind every text check in this class. It returns the smallest Levenshtein
         /// distance to compareString after each single rule from the table below is applied to
-        /// every occurrence in string1. Only string1 is rewritten, so the order of the arguments
+        /// every occurrence in text. Only text is rewritten, so the order of the arguments
         /// matters. If either string is empty the result is 1000, which fails every "&lt;= Length /
         /// 2" test the callers use.
         /// </summary>
-        private int CompareString(string string1, string compareString)
+        private int CompareString(string text, string compareString)
         {
             var result = 1000;
-            if (string1 == "" || compareString == "")
+            if (text == "" || compareString == "")
             {
                 return result;
             }
             var orTexts = new List<string[]>();
-            // Replacing a space with a space leaves string1 unchanged, so the plain distance is
+            // Replacing a space with a space leaves text unchanged, so the plain distance is
             // always one of the candidates.
             orTexts.Add(new[] { " ", " " });
             orTexts.Add(new[] { "ァ", "ア" });
@@ -1642,12 +1640,12 @@ namespace PokemonPartyCaptureSv
             orTexts.Add(new[] { "O", "0" });
             // Each rule is tried on its own and two different substitutions are never combined. So
             // "カフ" against "ガブ" stays at distance 1: either rule fixes only one character.
-            foreach (var text in orTexts)
+            foreach (var pair in orTexts)
             {
-                var count = LevenshteinDistance.Compute(string1.Replace(text[0], text[1]), compareString);
-                if (count < result)
+                var distance = LevenshteinDistance.Compute(text.Replace(pair[0], pair[1]), compareString);
+                if (distance < result)
                 {
-                    result = count;
+                    result = distance;
                 }
             }
             return result;
@@ -1939,23 +1937,23 @@ namespace PokemonPartyCaptureSv
                         // blocks dispose the sources.
                         using (_tokenSourceEnemyParty = new CancellationTokenSource())
                         using (_tokenSourceMyParty = new CancellationTokenSource())
-                        using (var memoryStream = new MemoryStream())
-                        using (var memoryStream2 = new MemoryStream())
+                        using (var enemyPartyStream = new MemoryStream())
+                        using (var myPartyStream = new MemoryStream())
                         {
                             // The canvases are encoded to PNG here, before Task.Run, so the worker
                             // tasks read plain streams and not WPF image objects. Each task gets
                             // its own stream and list.
-                            PPCCanvasToMemoryStream(ppcCanvas, memoryStream);
+                            PPCCanvasToMemoryStream(ppcCanvas, enemyPartyStream);
                             var isMyImage = _myPartyWindow.ppcCanvas.imageCapture.Source != null;
                             if (isMyImage)
                             {
-                                PPCCanvasToMemoryStream(_myPartyWindow.ppcCanvas, memoryStream2);
+                                PPCCanvasToMemoryStream(_myPartyWindow.ppcCanvas, myPartyStream);
                             }
                             var enemyPokemons = _fullAutoModeWindow.EnemyDataWindow.Pokemons;
                             var myPokemons = _fullAutoModeWindow.MyDataWindow.Pokemons;
-                            var task1 = Task.Run(() => SetPokemons(_tokenSourceEnemyParty.Token, memoryStream, enemyPokemons));
-                            var task2 = isMyImage ? Task.Run(() => SetPokemons(_tokenSourceMyParty.Token, memoryStream2, myPokemons)) : Task.FromResult(false);
-                            var results = await Task.WhenAll(task1, task2);
+                            var enemyPartyTask = Task.Run(() => SetPokemons(_tokenSourceEnemyParty.Token, enemyPartyStream, enemyPokemons));
+                            var myPartyTask = isMyImage ? Task.Run(() => SetPokemons(_tokenSourceMyParty.Token, myPartyStream, myPokemons)) : Task.FromResult(false);
+                            var results = await Task.WhenAll(enemyPartyTask, myPartyTask);
                             _tokenSourceEnemyParty = null;
                             _tokenSourceMyParty = null;
                             DrawTexts(ppcCanvas, enemyPokemons);
@@ -2075,14 +2073,14 @@ namespace PokemonPartyCaptureSv
             }
             width = Constants.CutOutPokemonIconWidth * ratio;
             height = Constants.CutOutPokemonIconHeight * ratio;
-            var r = new OpenCvSharp.Rect(
+            var slotRect = new OpenCvSharp.Rect(
                 (int)(x * ratio + Properties.Settings.Default.PartyMargin),
                 (int)(y * ratio + i * Constants.CutOutPokemonIconY * ratio + Properties.Settings.Default.PartyMargin),
                 (int)(width),
                 (int)(height));
             using (var bitmap = new System.Drawing.Bitmap(stream))
             using (OpenCvSharp.Mat mat = bitmap.ToMat())
-            using (var pokemonMat = mat.Clone(r))
+            using (var pokemonMat = mat.Clone(slotRect))
             using (var circleMat = pokemonMat.Clone())
             {
                 // Brightens by 1.3 and keeps three channels. It then flood-fills from the top-left
@@ -2098,11 +2096,11 @@ namespace PokemonPartyCaptureSv
                 // shape. Boxes smaller than 10×10 are skipped.
                 OpenCvSharp.Cv2.CvtColor(circleMat, circleMat, OpenCvSharp.ColorConversionCodes.RGBA2GRAY);
                 OpenCvSharp.Cv2.Threshold(circleMat, circleMat, Constants.MatBinaryThreshold, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
-                OpenCvSharp.Cv2.FindContours(circleMat, out var points, out var hierarchyIndexes, OpenCvSharp.RetrievalModes.External, OpenCvSharp.ContourApproximationModes.ApproxSimple);
-                foreach (var point in points)
+                OpenCvSharp.Cv2.FindContours(circleMat, out var contours, out var hierarchyIndexes, OpenCvSharp.RetrievalModes.External, OpenCvSharp.ContourApproximationModes.ApproxSimple);
+                foreach (var contour in contours)
                 {
-                    var rect2 = OpenCvSharp.Cv2.BoundingRect(point);
-                    using (var subMat = pokemonMat.Clone(rect2))
+                    var contourRect = OpenCvSharp.Cv2.BoundingRect(contour);
+                    using (var subMat = pokemonMat.Clone(contourRect))
                     {
                         if (subMat.Width < 10 || subMat.Height < 10)
                         {
@@ -2134,7 +2132,7 @@ namespace PokemonPartyCaptureSv
                             // parallel party reads never write into the same entry. The box is
                             // placed 20 (scaled) below the crop's top.
                             matchedPokemon = new Pokemon(matchedPokemon);
-                            matchedPokemon.Rect = new Rect(r.Left, r.Top + 20 * ratio, r.Width, r.Height);
+                            matchedPokemon.Rect = new Rect(slotRect.Left, slotRect.Top + 20 * ratio, slotRect.Width, slotRect.Height);
                             return matchedPokemon;
                         }
                     }
@@ -2154,9 +2152,9 @@ namespace PokemonPartyCaptureSv
                 for (int x = 0; x < mat.Width - 1; x++)
                 {
                     var matIndexer = new OpenCvSharp.Mat<OpenCvSharp.Vec3b>(mat).GetIndexer();
-                    var val1 = matIndexer[y, x];
-                    var val2 = matIndexer[y, x + 1];
-                    if (val1.Item0 + val1.Item1 + val1.Item2 > val2.Item0 + val2.Item1 + val2.Item2)
+                    var leftPixel = matIndexer[y, x];
+                    var rightPixel = matIndexer[y, x + 1];
+                    if (leftPixel.Item0 + leftPixel.Item1 + leftPixel.Item2 > rightPixel.Item0 + rightPixel.Item1 + rightPixel.Item2)
                     {
                         dHash += "1";
                     }
@@ -2213,10 +2211,10 @@ namespace PokemonPartyCaptureSv
                         OpenCvSharp.Cv2.Resize(targetMat, targetMat, new OpenCvSharp.Size(), xRatio, yRatio, OpenCvSharp.InterpolationFlags.Cubic);
                     }
                     OpenCvSharp.Cv2.MatchTemplate(screenMat, targetMat, resultMat, OpenCvSharp.TemplateMatchModes.CCoeffNormed, null);
-                    OpenCvSharp.Cv2.MinMaxLoc(resultMat, out _, out double _maxval, out _, out OpenCvSharp.Point maxloc);
-                    if (_maxval >= threshold)
+                    OpenCvSharp.Cv2.MinMaxLoc(resultMat, out _, out double maxValue, out _, out OpenCvSharp.Point maxLocation);
+                    if (maxValue >= threshold)
                     {
-                        return new Rect(maxloc.X, maxloc.Y, targetMat.Width, targetMat.Height);
+                        return new Rect(maxLocation.X, maxLocation.Y, targetMat.Width, targetMat.Height);
                     }
                 }
             }
@@ -2301,7 +2299,7 @@ namespace PokemonPartyCaptureSv
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            _clientResponse.Dispose();
+            _httpClient.Dispose();
             if (Properties.Settings.Default.IsAutoSave && _isSave)
             {
                 SaveImage(Properties.Resources.StringEnemyParty);
@@ -2489,7 +2487,7 @@ namespace PokemonPartyCaptureSv
                     else if (CompareString(texts[i], "たおれた") < "たおれた".Length / 2)
                     {
                         // This branch was entered with "<", so "たおれた" allows only one edit, where
-                        // the other phrases allow two.
+                        // "<=" would allow two.
                         if (CompareString(texts[0], "相手の") <= "相手の".Length / 2 || CompareString(texts[0], _enemyName) <= _enemyName.Length / 2)
                         {
                             isEnemy = true;
@@ -2660,8 +2658,8 @@ namespace PokemonPartyCaptureSv
                 return "";
             }
             pokemonName = newTexts[offset];
-            var abilityNames = new string[] { "攻撃", "防御", "特攻", "特防", "素早さ" };
-            foreach (var item in abilityNames)
+            var statNames = new string[] { "攻撃", "防御", "特攻", "特防", "素早さ" };
+            foreach (var item in statNames)
             {
                 // The stat word must be within one edit of the stat name plus "が". One-step
                 // phrases must match exactly after kana substitution, and longer phrases within
@@ -2753,19 +2751,19 @@ namespace PokemonPartyCaptureSv
             hiddenMenuGrid.Visibility = Visibility.Hidden;
             _myPartyWindow.Height = _myPartyWindow.ppcCanvas.CanvasHeight;
             _myPartyWindow.ppcCanvas.hiddenControlGrid.Visibility = Visibility.Hidden;
-            var croppedBitmap = FileOperation.GridToBitmap(ppcCanvas.gridMain);
-            var croppedBitmap2 = FileOperation.GridToBitmap(_myPartyWindow.ppcCanvas.gridMain);
+            var enemyPartyBitmap = FileOperation.GridToBitmap(ppcCanvas.gridMain);
+            var myPartyBitmap = FileOperation.GridToBitmap(_myPartyWindow.ppcCanvas.gridMain);
             if (Properties.Settings.Default.IsPictureMix)
             {
                 if (_myPartyWindow.Visibility == Visibility.Hidden)
                 {
                     var filePath = FileOperation.GetFullPath(Properties.Resources.StringEnemyParty);
-                    FileOperation.SaveImage(croppedBitmap, filePath);
+                    FileOperation.SaveImage(enemyPartyBitmap, filePath);
                 }
                 else
                 {
                     var filePath = FileOperation.GetFullPath(Properties.Resources.StringEnemyParty);
-                    FileOperation.SaveImage(croppedBitmap, croppedBitmap2, filePath);
+                    FileOperation.SaveImage(enemyPartyBitmap, myPartyBitmap, filePath);
                 }
             }
             else
@@ -2773,12 +2771,12 @@ namespace PokemonPartyCaptureSv
                 if (windowName == Properties.Resources.StringEnemyParty)
                 {
                     var filePath = FileOperation.GetFullPath(Properties.Resources.StringEnemyParty);
-                    FileOperation.SaveImage(croppedBitmap, filePath);
+                    FileOperation.SaveImage(enemyPartyBitmap, filePath);
                 }
                 else
                 {
                     var filePath = FileOperation.GetFullPath(Properties.Resources.StringMyParty);
-                    FileOperation.SaveImage(croppedBitmap2, filePath);
+                    FileOperation.SaveImage(myPartyBitmap, filePath);
                 }
             }
         }
@@ -2859,9 +2857,9 @@ namespace PokemonPartyCaptureSv
             {
                 var latestVersion = "";
                 using (var webClient = new System.Net.WebClient())
-                using (var jsonStream = webClient.OpenRead(Properties.Resources.StringAppUrl + "latest"))
+                using (var versionStream = webClient.OpenRead(Properties.Resources.StringAppUrl + "latest"))
                 {
-                    latestVersion = new StreamReader(jsonStream, Encoding.GetEncoding(51932)).ReadToEnd();
+                    latestVersion = new StreamReader(versionStream, Encoding.GetEncoding(51932)).ReadToEnd();
                 }
                 var currentVersion = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
                 if (latestVersion != currentVersion)
@@ -3202,7 +3200,7 @@ namespace PokemonPartyCaptureSv
                 // CheckRankChange. The three space-separated parts are read by index, so that
                 // format must not change. The ScrollBar keeps Value within its Minimum and
                 // Maximum, so a large amount stops at the end of the range.
-                var spiltOption = option.Split(' ');
+                var splitOption = option.Split(' ');
                 var rankNames = new string[] { "攻撃", "防御", "特攻", "特防", "素早さ" };
                 var scrollBars = new ScrollBar[]
                 {
@@ -3214,9 +3212,9 @@ namespace PokemonPartyCaptureSv
                 };
                 for (var i = 0; i < rankNames.Count(); i++)
                 {
-                    if (spiltOption[0] == rankNames[i])
+                    if (splitOption[0] == rankNames[i])
                     {
-                        if (spiltOption[1] == "+")
+                        if (splitOption[1] == "+")
                         {
                             // _isReadMessage still holds the previous tick's result here, because
                             // the message tick assigns it only after ReadMessageAsync returns. A
@@ -3227,7 +3225,7 @@ namespace PokemonPartyCaptureSv
                             {
                                 break;
                             }
-                            scrollBars[i].Value += int.Parse(spiltOption[2]);
+                            scrollBars[i].Value += int.Parse(splitOption[2]);
                             _isReadMessage = true;
                         }
                         else
@@ -3236,7 +3234,7 @@ namespace PokemonPartyCaptureSv
                             {
                                 break;
                             }
-                            scrollBars[i].Value -= int.Parse(spiltOption[2]);
+                            scrollBars[i].Value -= int.Parse(splitOption[2]);
                             _isReadMessage = true;
                         }
                         break;
