@@ -49,7 +49,7 @@ namespace Updater
         {
             try
             {
-                string pName = Process.GetCurrentProcess().ProcessName;
+                string processName = Process.GetCurrentProcess().ProcessName;
                 using (WebClient wc = new WebClient())
                 {
                     using (Stream st = wc.OpenRead(url + "latest"))
@@ -76,7 +76,7 @@ namespace Updater
                                                 {
                                                     continue;
                                                 }
-                                                if (!entry.Name.Contains(pName))
+                                                if (!entry.Name.Contains(processName))
                                                 {
                                                     var filePath = Path.GetFullPath(Path.Combine(baseDir, entry.FullName));
                                                     if (!filePath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))

@@ -18,8 +18,8 @@ namespace PokemonPartyCaptureSv
                 return;
             }
 
-            var mw = new MainWindow();
-            mw.Show();
+            var mainWindow = new MainWindow();
+            mainWindow.Show();
         }
         private void Application_Exit(object sender, ExitEventArgs e)
         {

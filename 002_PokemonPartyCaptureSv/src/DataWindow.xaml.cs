@@ -231,16 +231,16 @@ namespace PokemonPartyCaptureSv
             TextBlockType1.Text = this.Pokemon.Type1;
             TextBlockType2.Text = this.Pokemon.Type2;
 
-            List<Ability> abilityName = new List<Ability>();
+            List<Ability> abilities = new List<Ability>();
             foreach (Ability ability in this.Pokemon.Abilities)
             {
-                abilityName.Add(ability);
+                abilities.Add(ability);
             }
 
             // An empty Ability is offered as the last choice.
-            abilityName.Add(new Ability());
+            abilities.Add(new Ability());
 
-            ComboBoxAbilities.ItemsSource = abilityName;
+            ComboBoxAbilities.ItemsSource = abilities;
             // Assigning the index raises SelectionChanged only if it differs. The next line sets
             // Ability directly so that both cases leave it set.
             ComboBoxAbilities.SelectedIndex = _abilitiesIndexs[ComboBoxPokemons.SelectedIndex];
@@ -638,17 +638,17 @@ namespace PokemonPartyCaptureSv
             _effortValues.Add(new Stat("D", 0));
             _effortValues.Add(new Stat("S", 0));
 
-            string[] chars = new string[] { "H", "A", "B", "C", "D", "S" };
+            string[] statNames = new string[] { "H", "A", "B", "C", "D", "S" };
             string text = _sourceNatureAndEffortValuesList[ComboBoxStats.SelectedIndex];
 
             for (int i = 0; i < 6; i++)
             {
-                if (text.Contains(chars[i]))
+                if (text.Contains(statNames[i]))
                 {
                     //該当箇所から求める
-                    int index = text.IndexOf(chars[i]);
+                    int index = text.IndexOf(statNames[i]);
                     string afterText = text.Substring(index + 1);
-                    _effortValues[i].Name = chars[i];
+                    _effortValues[i].Name = statNames[i];
 
                     // Every digit after the letter's first occurrence is joined into one number,
                     // so the text must carry a single trailing number. Example: "ようき AS252" gives
@@ -659,21 +659,21 @@ namespace PokemonPartyCaptureSv
             }
 
             // 実数値を計算する
-            List<int> tmpActualValues = new List<int>();
+            List<int> actualValues = new List<int>();
             // BaseStats is read by position, so it must be in H, A, B, C, D, S order to line up
-            // with chars and _effortValues.
-            tmpActualValues.Add(CalcActualValueH(_effortValues[Constants.IndexH].Value));
+            // with statNames and _effortValues.
+            actualValues.Add(CalcActualValueH(_effortValues[Constants.IndexH].Value));
             for (int i = 1; i < 6; i++)
             {
-                tmpActualValues.Add(CalcActualValueABCDS(this.Pokemon.BaseStats[i].Value, _effortValues[i].Value));
+                actualValues.Add(CalcActualValueABCDS(this.Pokemon.BaseStats[i].Value, _effortValues[i].Value));
             }
 
-            double H = tmpActualValues[Constants.IndexH];
-            double A = tmpActualValues[Constants.IndexA];
-            double B = tmpActualValues[Constants.IndexB];
-            double C = tmpActualValues[Constants.IndexC];
-            double D = tmpActualValues[Constants.IndexD];
-            double S = tmpActualValues[Constants.IndexS];
+            double H = actualValues[Constants.IndexH];
+            double A = actualValues[Constants.IndexA];
+            double B = actualValues[Constants.IndexB];
+            double C = actualValues[Constants.IndexC];
+            double D = actualValues[Constants.IndexD];
+            double S = actualValues[Constants.IndexS];
 
             // 性格補正の計算
             for (int i = 0; i < _natures.Count; i++)
@@ -990,9 +990,9 @@ namespace PokemonPartyCaptureSv
             foreach (var text in splitText)
             {
 
-                if (double.TryParse(text, out double i))
+                if (double.TryParse(text, out double value))
                 {
-                    returnList.Add(i);
+                    returnList.Add(value);
                 }
                 else
                 {
@@ -1159,16 +1159,16 @@ namespace PokemonPartyCaptureSv
                 return "";
             }
 
-            string[] splitedStat = text.Split('-');
+            string[] splitStat = text.Split('-');
 
             // Exactly six parts are required and the last one is S. Text that is not in this form,
             // such as a CSV line still shown, gives "".
-            if (splitedStat.Count() != 6)
+            if (splitStat.Count() != 6)
             {
                 return "";
             }
 
-            if (!double.TryParse(splitedStat.Last(), out double speedValue))
+            if (!double.TryParse(splitStat.Last(), out double speedValue))
             {
                 return "";
             }

@@ -20,14 +20,14 @@ namespace PokemonPartyCaptureSv
         }
 
         /// <summary>
-        /// subText1 and subText2 fill SearchText1 and SearchText2; nothing is checked, so nulls are
+        /// searchText1 and searchText2 fill SearchText1 and SearchText2; nothing is checked, so nulls are
         /// stored unchanged.
         /// </summary>
-        public DecisionItem(string item, string subText1, string subText2, bool isPositionChange, ActionEnum action)
+        public DecisionItem(string item, string searchText1, string searchText2, bool isPositionChange, ActionEnum action)
         {
             Item = item;
-            SearchText1 = subText1;
-            SearchText2 = subText2;
+            SearchText1 = searchText1;
+            SearchText2 = searchText2;
             IsPositionChange = isPositionChange;
             Action = action;
         }

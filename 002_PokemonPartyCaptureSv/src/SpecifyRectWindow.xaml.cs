@@ -18,17 +18,17 @@ namespace PokemonPartyCaptureSv
         /// </summary>
         private int GetFluctuationCount(System.Windows.Controls.StackPanel stackPanel)
         {
-            int ret = 0;
-            foreach (System.Windows.Controls.RadioButton item in stackPanel.Children.OfType<System.Windows.Controls.RadioButton>())
+            int fluctuation = 0;
+            foreach (System.Windows.Controls.RadioButton radioButton in stackPanel.Children.OfType<System.Windows.Controls.RadioButton>())
             {
-                if (item.IsChecked == true)
+                if (radioButton.IsChecked == true)
                 {
-                    ret = int.Parse(item.Content.ToString());
+                    fluctuation = int.Parse(radioButton.Content.ToString());
                     break;
                 }
             }
 
-            return ret;
+            return fluctuation;
         }
         private void ButtonPositionUp_Click(object sender, RoutedEventArgs e)
         {
